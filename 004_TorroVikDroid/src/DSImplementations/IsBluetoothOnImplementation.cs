@@ -1,0 +1,34 @@
+using TorroVik.DependecyServices;
+using Xamarin.Forms;
+
+[assembly: Dependency(typeof(TorroVik.Droid.DSImplementations.IsBluetoothOnImplementation))]
+namespace TorroVik.Droid.DSImplementations
+{
+    public class IsBluetoothOnImplementation : ICheckBluetoothState
+    {
+        public void EnableBluetooth()
+        {
+            var mBluetoothAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
+            mBluetoothAdapter.Enable();
+        }
+
+        public bool IsBluetoothLeSupported()
+        {
+            var mBluetoothAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
+
+            if (mBluetoothAdapter.BluetoothLeAdvertiser != null) {
+                return true;
+            }
+            else{
+                return false;
+            }
+        }
+
+        public bool IsBluetoothOn()
+        {
+            var mBluetoothAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
+
+            return mBluetoothAdapter.IsEnabled;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace TorroVik.MigMagWizard
+{
+    public partial class WizardPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace TorroVik.Utils.CustomViews
+{
+    public class LabelHtml : Label
+    {
+        public LabelHtml()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace TorroVik.Utils.CustomViews
+{
+    public class UserNameEntry : Entry
+    {
+        public UserNameEntry() : base() { }
+
+    }
+}

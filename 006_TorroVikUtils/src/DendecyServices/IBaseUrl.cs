@@ -1,0 +1,9 @@
+using System;
+
+namespace TorroVik.Utils.DendecyServices
+{
+    public interface IBaseUrl
+    {
+        String Get();
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using TorroVik.Utils.PackageList;
+using Xamarin.Forms;
+using TorroVik.Utils.WeldingVisualization;
+using Plugin.Multilingual;
+using TorroVik.Utils.Extensions;
+using TorroVik.Utils.CustomViews;
+using FFImageLoading.Forms;
+using Torvavel.Tpsi.DomusLib.TcpSI.ToolBox;
+using TorroVik.Utils.Views.TpsiTargetPage;
+using Xamarin.Essentials;
+using static TorroVik.Utils.WeldingVisualization.ViewModels.WpfViewModelNew;
+using static TorroVik.Utils.WeldingVisualization.ViewModels.WpfViewModelF2;
+using TorroVik.Utils.WeldingVisualization.Models;
+using TorroVik.Utils;
+using System.Web.Services;
+
+namespace TorroVik.Utils.PackageList {
+[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+public partial class ThirdPartyPage : ContentPage { // ThirdPartyPage
+	ThirdPartyViewModel vm = new ThirdPartyViewModel ();
+	public ThirdPartyPage ()
+	{
+		InitializeComponent ();
+		BindingContext = vm;
+
+		lstView.ItemTapped += (sender, e) => {
+			((ListView)sender).SelectedItem = null;
+			ThirdPartyModel data = (e.Item as ThirdPartyModel);
+			if (!string.IsNullOrEmpty (data.LicenseUrl)) {
+				Xamarin.Essentials.Launcher.OpenAsync (new Uri (data.LicenseUrl));
+				}
+		};
+		}
+	}
+}
