@@ -165,7 +165,7 @@ namespace Torvavel.MCUConnect.Bluetooth
         public bool WaitForConnection()
         {
             if (nativeConnection == null)
-                throw new ObjectDisposedException(nameof(BTMachineConnection));
+                throw new ObjectDisposedException(nameof(BTConnection));
             if (!isConnecedToMachineEvents[0].WaitOne(Device.RuntimePlatform == Device.iOS ? 5000 : 3500 ))
                 return false;
 
@@ -189,7 +189,7 @@ namespace Torvavel.MCUConnect.Bluetooth
         public void StartConnectingToMachine(object blueToothID)
         {
             if (nativeConnection == null)
-                throw new ObjectDisposedException(nameof(BTMachineConnection));
+                throw new ObjectDisposedException(nameof(BTConnection));
             actualBlueToothID = blueToothID;
             if (!nativeConnection.IsConnected)
             {
@@ -207,7 +207,7 @@ namespace Torvavel.MCUConnect.Bluetooth
         public bool SendPackets(byte[] data, BTPacketType packetType, ushort serverPort, byte connectionID)
         {
             if (nativeConnection == null)
-                throw new ObjectDisposedException(nameof(BTMachineConnection));
+                throw new ObjectDisposedException(nameof(BTConnection));
             BTPacketData[] packets = packetConverter.BuildPacktes(data, packetType, serverPort, uniqueID, connectionID);
             var bytes = packetConverter.ConvertPacketsToBytes(packets);
             return nativeConnection.BTSender.Post(bytes);

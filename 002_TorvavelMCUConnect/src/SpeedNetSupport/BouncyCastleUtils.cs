@@ -75,8 +75,8 @@ namespace Torvavel.MCUConnect.SpeedNetSupport
         {
             // X followed by Y, each 32 bytes, for 128 hex characters with no point-format prefix
             // byte; CreatePublicKey expects this layout.
-            return GetString(adjustFront(PublicKey.Q.X.ToBigInteger().ToByteArray(), PublicKey.Parameters.Curve.FieldSize / 8))
-                    + GetString(adjustFront(PublicKey.Q.Y.ToBigInteger().ToByteArray(), PublicKey.Parameters.Curve.FieldSize / 8));
+            return GetString(adjustFront(PublicKey.Q.AffineXCoord.ToBigInteger().ToByteArray(), PublicKey.Parameters.Curve.FieldSize / 8))
+                    + GetString(adjustFront(PublicKey.Q.AffineYCoord.ToBigInteger().ToByteArray(), PublicKey.Parameters.Curve.FieldSize / 8));
         }
 
         public static String GetString(byte[] data)

@@ -221,9 +221,9 @@ namespace Torvavel.MCUConnect.UI
                         // Reached when the scan returns false or reports no parameter set; the
                         // message includes the scanned address.
                         await DisplayAlert(
-                                            Resources.MachineSelectResources.IPAddress, 
-                                            string.Format(Resources.MachineSelectResources.AMachineWithTheAddress0CloudNotBeFound, qrScan), 
-                                            Resources.MachineSelectResources.GotIt
+                                            Torvavel.MCUConnect.Resources.MachineSelectResources.IPAddress, 
+                                            string.Format(Torvavel.MCUConnect.Resources.MachineSelectResources.AMachineWithTheAddress0CloudNotBeFound, qrScan), 
+                                            Torvavel.MCUConnect.Resources.MachineSelectResources.GotIt
                                           );
                     }
                 }
@@ -232,9 +232,9 @@ namespace Torvavel.MCUConnect.UI
             {
                 // Shown when the scan or probe throws a FormatException.
                 await DisplayAlert(
-                                    Resources.MachineSelectResources.IPAddress, 
-                                    Resources.MachineSelectResources.UnalbeToParseIPAddress, 
-                                    Resources.MachineSelectResources.GotIt
+                                    Torvavel.MCUConnect.Resources.MachineSelectResources.IPAddress, 
+                                    Torvavel.MCUConnect.Resources.MachineSelectResources.UnalbeToParseIPAddress, 
+                                    Torvavel.MCUConnect.Resources.MachineSelectResources.GotIt
                                   );
             }
         }
