@@ -4,17 +4,11 @@ using System.Threading.Tasks;
 using PCLStorage;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using MCUConnect.Protokoll.Welding;
-using MCUConnect.Windows.Async;
 
-using SpeedNet;
-using SpeedNet.MCC.Extensions;
-using TorroVik.Utils.Commands;
 using System.Reflection;
 using System.IO;
 using System.Collections.Concurrent;
 using Torvavel.Tpsi;
-using Torvavel.Tpsi.Enums;
 using Torvavel.Synergiclines;
 using TorroVik.Utils.Enums;
 

@@ -161,6 +161,8 @@ namespace Torvavel.MCUConnect.UI
 		{
 		}
 
+		public static void ShowActivityIndicator(IEntertainerPage page, bool show) => ShowActivityIndicator(page.Indicator, show);
+
 		/// <summary>
 		/// Precondition: the indicator's direct parent must be a StackLayout. Any other parent
 		/// makes the cast throw InvalidCastException, and a null parent throws

@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using TorroVik.Utils.Resources;
-using TorroVik.Utils.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

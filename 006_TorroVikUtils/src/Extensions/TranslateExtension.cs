@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Reflection;
 using System.Resources;
 using TorroVik.Utils.Resources;
-using TorroVik.Utils.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

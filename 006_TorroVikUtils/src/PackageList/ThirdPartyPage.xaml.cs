@@ -1,19 +1,11 @@
 using System;
 using TorroVik.Utils.PackageList;
 using Xamarin.Forms;
-using TorroVik.Utils.WeldingVisualization;
-using Plugin.Multilingual;
 using TorroVik.Utils.Extensions;
 using TorroVik.Utils.CustomViews;
 using FFImageLoading.Forms;
-using Torvavel.Tpsi.DomusLib.TcpSI.ToolBox;
-using TorroVik.Utils.Views.TpsiTargetPage;
 using Xamarin.Essentials;
-using static TorroVik.Utils.WeldingVisualization.ViewModels.WpfViewModelNew;
-using static TorroVik.Utils.WeldingVisualization.ViewModels.WpfViewModelF2;
-using TorroVik.Utils.WeldingVisualization.Models;
 using TorroVik.Utils;
-using System.Web.Services;
 
 namespace TorroVik.Utils.PackageList {
 [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]

@@ -6,8 +6,6 @@ using System.Reflection;
 using System.Runtime.Serialization.Json;
 
 using Newtonsoft.Json;
-using MCUConnect.Windows.Async;
-using MCUConnect.Protokoll.Welding;
 using TorroVik.Utils.Enums;
 
 namespace TorroVik.Utils.SynergicLines.Wig

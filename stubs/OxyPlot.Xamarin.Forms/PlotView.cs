@@ -1,0 +1,14 @@
+// Stand-in for OxyPlot.Xamarin.Forms (not served here): a view that holds an OxyPlot.Core PlotModel.
+// Nothing draws it; the host prints the model's title.
+using OxyPlot;
+using Xamarin.Forms;
+
+namespace OxyPlot.Xamarin.Forms
+{
+    public class PlotView : View
+    {
+        public static readonly BindableProperty ModelProperty = BindableProperty.Create(nameof(Model), typeof(PlotModel), typeof(PlotView));
+
+        public PlotModel Model { get => (PlotModel)GetValue(ModelProperty); set => SetValue(ModelProperty, value); }
+    }
+}
