@@ -1,4 +1,4 @@
-using Torvavel.Synergiclines.Synergiclines;
+using static Torvavel.Synergiclines.Synergiclines;
 using Newtonsoft.Json;
 using PCLStorage;
 using Plugin.NativeBarcodeScanner.Model;

@@ -1,4 +1,4 @@
-using Torvavel.Synergiclines.Synergiclines.Synergicline;
+using static Torvavel.Synergiclines.Synergiclines.Synergicline;
 using System.Collections.Generic;
 
 namespace TorroVik.MigMagWizard.Model

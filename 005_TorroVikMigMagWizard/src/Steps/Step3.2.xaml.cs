@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Torvavel.Synergiclines.Synergiclines;
+using static Torvavel.Synergiclines.Synergiclines;
 using TorroVik.MigMagWizard.Model;
 using Xamarin.Auth;
 using Xamarin.Forms;

@@ -1,6 +1,6 @@
 namespace TorroVik.MigMagWizard.Steps
 {
-    using Torvavel.Synergiclines.Synergiclines;
+    using static Torvavel.Synergiclines.Synergiclines;
     using FFImageLoading.Svg.Forms;
     using TorroVik.Utils.CustomViews;
     using TorroVik.MigMagWizard.Helper;

@@ -6,7 +6,7 @@ using TorroVik.MigMagWizard.Helper;
 using TorroVik.MigMagWizard.Model;
 using TorroVik.Utils.CustomViews.Popup;
 using TorroVik.Utils.Resources;
-using Torvavel.Synergiclines.Synergiclines;
+using static Torvavel.Synergiclines.Synergiclines;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.NativeBarcodeScanner;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FFImageLoading.Svg.Forms;
-using Torvavel.Synergiclines.Synergiclines;
+using static Torvavel.Synergiclines.Synergiclines;
 using TorroVik.MigMagWizard.Helper;
 using TorroVik.MigMagWizard.Model;
 using TorroVik.Utils.CustomViews;

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Linq;
 using TorroVik.MigMagWizard.Model;
-using Torvavel.Synergiclines.Synergiclines.Synergicline;
+using static Torvavel.Synergiclines.Synergiclines.Synergicline;
 using Rg.Plugins.Popup.Services;
 using TorroVik.Utils.Services;
 using TorroVik.MigMagWizard.Detail;

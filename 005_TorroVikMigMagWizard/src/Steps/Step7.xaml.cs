@@ -1,5 +1,5 @@
 using System;
-using Torvavel.Synergiclines.Synergiclines;
+using static Torvavel.Synergiclines.Synergiclines;
 using TorroVik.MigMagWizard.Helper;
 using TorroVik.MigMagWizard.Model;
 using TorroVik.Utils.CustomViews;

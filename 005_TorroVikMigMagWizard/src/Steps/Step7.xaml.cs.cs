@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
-using Torvavel.Synergiclines.Synergiclines;
+using static Torvavel.Synergiclines.Synergiclines;
 using TorroVik.MigMagWizard.Helper;
 using TorroVik.MigMagWizard.Model;
 using TorroVik.MigMagWizard.ViewModel.SubViewModels;
