@@ -1,5 +1,5 @@
 // Stand-in for OxyPlot.Xamarin.Forms (not served here): a view that holds an OxyPlot.Core PlotModel.
-// Nothing draws it; the host prints the model's title.
+// Nothing draws it.
 using OxyPlot;
 using Xamarin.Forms;
 

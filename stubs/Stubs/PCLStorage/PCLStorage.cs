@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace PCLStorage
 {
-    public enum CreationCollisionOption { GenerateUniqueName, ReplaceExisting, FailIfExists, OpenIfExists }
+    public enum CreationCollisionOption { ReplaceExisting, OpenIfExists }
 
     public enum ExistenceCheckResult { NotFound, FileExists, FolderExists }
 
@@ -31,7 +31,6 @@ namespace PCLStorage
         Task<IFile> GetFileAsync(string name, CancellationToken cancellationToken = default);
         Task<IList<IFile>> GetFilesAsync(CancellationToken cancellationToken = default);
         Task<ExistenceCheckResult> CheckExistsAsync(string name, CancellationToken cancellationToken = default);
-        Task DeleteAsync(CancellationToken cancellationToken = default);
     }
 
     public class FileSystem
@@ -80,26 +79,9 @@ namespace PCLStorage
         public string Name => System.IO.Path.GetFileName(Path);
         public string Path { get; }
 
-        string Child(string name, CreationCollisionOption option, bool exists)
-        {
-            string path = System.IO.Path.Combine(Path, name);
-            if (!exists) return path;
-            switch (option)
-            {
-                case CreationCollisionOption.FailIfExists: throw new IOException(path + " exists");
-                case CreationCollisionOption.GenerateUniqueName:
-                    for (int i = 2; ; i++)
-                    {
-                        string unique = System.IO.Path.Combine(Path, System.IO.Path.GetFileNameWithoutExtension(name) + " (" + i + ")" + System.IO.Path.GetExtension(name));
-                        if (!File.Exists(unique) && !Directory.Exists(unique)) return unique;
-                    }
-                default: return path;
-            }
-        }
-
         public Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option, CancellationToken cancellationToken = default)
         {
-            string path = Child(desiredName, option, Directory.Exists(System.IO.Path.Combine(Path, desiredName)));
+            string path = System.IO.Path.Combine(Path, desiredName);
             if (option == CreationCollisionOption.ReplaceExisting && Directory.Exists(path)) Directory.Delete(path, true);
             Directory.CreateDirectory(path);
             return Task.FromResult<IFolder>(new LocalFolder(path));
@@ -114,8 +96,8 @@ namespace PCLStorage
 
         public Task<IFile> CreateFileAsync(string desiredName, CreationCollisionOption option, CancellationToken cancellationToken = default)
         {
-            string path = Child(desiredName, option, File.Exists(System.IO.Path.Combine(Path, desiredName)));
-            if (option != CreationCollisionOption.OpenIfExists || !File.Exists(path)) File.WriteAllText(path, "");
+            string path = System.IO.Path.Combine(Path, desiredName);
+            if (option == CreationCollisionOption.ReplaceExisting || !File.Exists(path)) File.WriteAllText(path, "");
             return Task.FromResult<IFile>(new LocalFile(path));
         }
 
@@ -134,12 +116,6 @@ namespace PCLStorage
             string path = System.IO.Path.Combine(Path, name);
             return Task.FromResult(File.Exists(path) ? ExistenceCheckResult.FileExists
                 : Directory.Exists(path) ? ExistenceCheckResult.FolderExists : ExistenceCheckResult.NotFound);
-        }
-
-        public Task DeleteAsync(CancellationToken cancellationToken = default)
-        {
-            Directory.Delete(Path, true);
-            return Task.CompletedTask;
         }
     }
 }

@@ -10,8 +10,6 @@ namespace Rg.Plugins.Popup.Pages
     public class PopupPage : ContentPage
     {
         protected virtual bool OnBackgroundClicked() => false;
-
-        public bool SendBackgroundClicked() => OnBackgroundClicked();
     }
 }
 
