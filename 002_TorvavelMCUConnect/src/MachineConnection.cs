@@ -30,7 +30,7 @@ namespace Torvavel.MCUConnect
     /// Raises PropertyChanged for Name when a scan renames the machine, and for Services after each
     /// add or remove of a parameter set.
     /// </summary>
-    public class MachineConnection : INotifyPropertyChanged
+    public partial class MachineConnection : INotifyPropertyChanged
     {
         public static readonly int DefaultHTTPPort = 80;
 

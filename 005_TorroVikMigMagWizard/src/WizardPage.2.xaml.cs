@@ -132,12 +132,12 @@ namespace TorroVik.MigMagWizard
             {
                 for (int i = 1; i < arg; i++)
                 {
-                    FindByName<Label>("SubTitel" + i).IsVisible = true;
+                    this.FindByName<Label>("SubTitel" + i).IsVisible = true;
                     ((CachedImage)FindByName("ImageStack" + i)).Source = "resource://TorroVik.Utils.Images.ok.svg?assembly=TorroVik.Utils";
                 }
                 for (int i = arg; i <= 7; i++)
                 {
-                    FindByName<Label>("SubTitel" + i).IsVisible = false;
+                    this.FindByName<Label>("SubTitel" + i).IsVisible = false;
                     ((CachedImage)FindByName("ImageStack" + i)).Source = "resource://TorroVik.Utils.Images.help.svg?assembly=TorroVik.Utils";
                 }
                 if (arg == 7)
@@ -171,7 +171,7 @@ namespace TorroVik.MigMagWizard
             });
             MessagingCenter.Subscribe<object, int>(this, "ShowSubTitle", (sender, arg) =>
             {
-                FindByName<Label>("SubTitel" + arg).IsVisible = true;
+                this.FindByName<Label>("SubTitel" + arg).IsVisible = true;
             });
             if (currentStep == 7)
             {

@@ -1,11 +1,9 @@
 using FFImageLoading;
-using FFImageLoading.Config;
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Threading.Tasks;
-using TorroVik.Projektmanager.Models;
 using TorroVik.Utils;
 using TorroVik.WigWizard.Steps;
 using Xamarin.Forms;

@@ -12,3 +12,12 @@ namespace OxyPlot.Xamarin.Forms
         public PlotModel Model { get => (PlotModel)GetValue(ModelProperty); set => SetValue(ModelProperty, value); }
     }
 }
+
+namespace OxyPlot.Xamarin.Forms
+{
+    public static class ExtensionMethods
+    {
+        public static OxyColor ToOxyColor(this global::Xamarin.Forms.Color color)
+            => OxyColor.FromArgb((byte)(color.A * 255), (byte)(color.R * 255), (byte)(color.G * 255), (byte)(color.B * 255));
+    }
+}

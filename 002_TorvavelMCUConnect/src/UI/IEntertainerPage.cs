@@ -12,5 +12,6 @@ namespace Torvavel.MCUConnect.UI
         StackLayout IndicatorLayout { get; }
         AbsoluteLayout BaseLayout { get; }
         Label SmartAlek { get; }
+        bool ShowActivityIndicator { get; set; }
     }
 }

@@ -1,7 +1,6 @@
 using static Torvavel.Synergiclines.Synergiclines;
 using Newtonsoft.Json;
 using PCLStorage;
-using Plugin.NativeBarcodeScanner.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

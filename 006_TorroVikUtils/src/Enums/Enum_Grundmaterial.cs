@@ -8,6 +8,19 @@ namespace TorroVik.Utils.Enums
         al,
         unknown,
         custom,
-        almg3
+        almg3,
+        Cu,
+        Niedriglegiert,
+        Sonstige_HSS,
+        None,
+
+        // Other names that the wizards use for the same materials
+        Stahl = fe,
+        T85 = fe_t85,
+        CrNi = crni,
+        Alu = al,
+        Unbekannt = unknown,
+        Individuell = custom,
+        Sonstiges = custom
     }
 }

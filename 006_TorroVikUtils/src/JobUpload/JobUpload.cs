@@ -33,7 +33,7 @@ namespace TorroVik.Utils.JobUpload
             machineSelect.MachineSelected += async (s, e) =>
             {
                 var connection = e.Connection;
-                await machineSelect.CancelCurrentUpdateAsync();
+                machineSelect.CancelCurrentUpdate();
                 machineSelect.ShowActivityIndicator = true;
 
                 await CheckVersionAndUpload(uploadModel, rootPage, connection, cancelToken.Token, isJobManagerView);

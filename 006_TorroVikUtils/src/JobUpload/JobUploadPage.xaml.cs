@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Torvavel.MCUConnect;
 using Torvavel.MCUConnect.SpeedNetSupport;
+using MobileDeviceCertificate = Torvavel.MCUConnect.SpeedNetSupport.MobileDeviceCertificate;
 using Torvavel.MCUConnect.UI;
 using TorroVik.Utils.CustomViews;
 using TorroVik.Utils.CustomViews.Popup;

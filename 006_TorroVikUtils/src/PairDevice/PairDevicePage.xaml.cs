@@ -31,7 +31,7 @@ namespace TorroVik.Utils.PairDevice
             HintImage.Source =
                 ImageSource.FromResource(
                     "TorroVik.Utils.Images.pair_device_hint.png",
-                    null);
+                    typeof(PairDevicePage).GetTypeInfo().Assembly);
             // On Android, readonly would be better, but devices running the demo machine's Tablet image can't set the read-only property for some reason.
             DeviceNameEntry.IsReadOnly = Device.RuntimePlatform != Device.Android;
         }

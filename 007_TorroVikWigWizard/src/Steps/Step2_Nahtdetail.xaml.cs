@@ -105,6 +105,17 @@ namespace TorroVik.WigWizard.Steps
 
 		}
 
+		private void ThroatThickness_Completed(object sender, FocusEventArgs e)
+		{
+			string value = ((Entry)sender).Text.Replace(",", ".");
+			try
+			{
+				double throatThickness = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+				((WigModel)BindingContext).ThroatThickness = isMetrisch ? throatThickness : throatThickness * 25.4;
+			}
+			catch (Exception) { ((WigModel)BindingContext).ThroatThickness = 0; }
+		}
+
 		void SliderChanged(Object s, EventArgs e)
 		{
 			var rswe = s as RangeSliderWithEffect;

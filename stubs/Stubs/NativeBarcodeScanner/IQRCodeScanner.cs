@@ -8,7 +8,3 @@ namespace Plugin.NativeBarcodeScanner
         Task<string> ScanCode(bool useFrontCamera);
     }
 }
-
-namespace Plugin.NativeBarcodeScanner.Model
-{
-}
