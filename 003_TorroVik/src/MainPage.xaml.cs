@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using TorroVik.Azure;
+using TorroVik.Utils.AzureSqData;
 using TorroVik.CustomPages;
 using TorroVik.MigMagWizard;
 using TorroVik.MigMagWizard.Model;
@@ -12,7 +12,6 @@ using TorroVik.WigWizard;
 using TorroVik.WigWizard.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace TorroVik
 {
@@ -99,7 +98,7 @@ namespace TorroVik
 
             if (Device.RuntimePlatform == Device.iOS)
             {
-                Thickness safeAreaInsets = On<iOS>().SafeAreaInsets();
+                Thickness safeAreaInsets = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<iOS>());
                 BottomMargin = safeAreaInsets.Bottom;
             }
         }

@@ -12,7 +12,7 @@ namespace TorroVik.CustomPages
             InitializeComponent();
             BindingContext = new SideMenu.MasterViewModel();
             string version = DependencyService.Get<DependecyServices.IAppVersion>().GetVersion();
-            int build = DependencyService.Get<DependecyServices.IAppVersion>().GetBuild();
+            long build = DependencyService.Get<DependecyServices.IAppVersion>().GetBuild();
             Version.Text = "V " + version + " B " + build;
         }
 

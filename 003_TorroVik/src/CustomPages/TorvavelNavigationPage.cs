@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using TorroVik.Utils.Firebase;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace TorroVik.CustomPages
 {
@@ -17,7 +16,7 @@ namespace TorroVik.CustomPages
             BarBackgroundColor = (Color)Application.Current.Resources["TorvavelBarBackground"];
             BarTextColor = (Color)Application.Current.Resources["TextWhite"];
             //Use safe area
-            this.On<iOS>().SetUseSafeArea(true);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(this.On<iOS>(), true);
         }
 
         public static async Task ShowWebInterfaceAsync(INavigation navigation)
