@@ -13,6 +13,7 @@ namespace TorroVik.Utils.Enums
         Niedriglegiert,
         Sonstige_HSS,
         None,
+        matToScan,
 
         // Other names that the wizards use for the same materials
         Stahl = fe,

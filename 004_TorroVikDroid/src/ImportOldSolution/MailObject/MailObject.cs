@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TorroVik.Droid.ImportOldSolution.Model;
 using TorroVik.MigMagWizard.Helper;
 using TorroVik.MigMagWizard.Model;
+using TorroVik.MigMagWizard.Model.Mail;
 
 namespace TorroVik.Droid.ImportOldSolution.MailObject
 {

@@ -272,6 +272,12 @@ namespace TorroVik.MigMagWizard.Model.Mail
 
         }
 
+        public Powersource(string sqName, string id)
+        {
+            name = sqName;
+            this.id = id;
+        }
+
         public Powersource(string sqName)
         {
             name = sqName;
