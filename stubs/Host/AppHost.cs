@@ -46,10 +46,9 @@ namespace TorroVik.Host
                 host.Screen = new TextScreen();
                 host.App = new App(migMag, wig);
                 host.App.SendStart();
-                host.App.MainPage.SendAppearing();
                 ImportOldSolutions();
             });
-            ui.WaitIdle();
+            host.Settle();
             return host;
         }
 
@@ -76,9 +75,19 @@ namespace TorroVik.Host
         {
             string error = null, text = null;
             ui.Invoke(() => error = Screen.Execute(command));
-            ui.WaitIdle();
+            Settle();
             ui.Invoke(() => text = Screen.Render());
             return (error == null ? "" : "! " + error + "\n") + text;
+        }
+
+        void Settle()
+        {
+            bool changed = true;
+            while (changed)
+            {
+                ui.WaitIdle();
+                ui.Invoke(() => changed = Screen.SyncAppearing());
+            }
         }
 
         /// <summary>Sends the app to sleep, as leaving it does on a phone: its properties are saved.</summary>

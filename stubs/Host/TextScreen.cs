@@ -56,21 +56,35 @@ namespace TorroVik.Host
         static Application App => Application.Current;
 
         /// <summary>The page the user sees: a popup, else a modal page, else the navigation's current page.</summary>
-        public static Page TopPage
+        public static Page TopPage => PageOnTop(true);
+
+        static Page PageOnTop(bool withMenu)
         {
-            get
             {
                 if (PopupNavigation.Instance.PopupStack.Count > 0)
                     return PopupNavigation.Instance.PopupStack.Last();
                 Page page = App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
                 while (true)
                 {
-                    if (page is MasterDetailPage md) page = md.IsPresented ? md.Master : md.Detail;
+                    if (page is MasterDetailPage md) page = md.IsPresented && withMenu ? md.Master : md.Detail;
                     else if (page is NavigationPage nav) page = nav.CurrentPage;
                     else if (page is IPageContainer<Page> container && container.CurrentPage != null) page = container.CurrentPage;
                     else return page;
                 }
             }
+        }
+
+        Page shown;
+
+        /// <summary>Sends Appearing / Disappearing when the page on top changes, as a phone's renderer does.</summary>
+        public bool SyncAppearing()
+        {
+            Page top = PageOnTop(false);
+            if (top == shown) return false;
+            shown?.SendDisappearing();
+            shown = top;
+            top.SendAppearing();
+            return true;
         }
 
         public string Render()
