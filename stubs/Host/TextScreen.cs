@@ -345,9 +345,10 @@ namespace TorroVik.Host
             switch (Find(parts[0]))
             {
                 case Entry entry:
+                    Focus(entry, true);
                     entry.Text = value;
-                    entry.Unfocus();
                     ((IEntryController)entry).SendCompleted();
+                    Focus(entry, false);
                     break;
                 case Editor editor:
                     editor.Text = value;
@@ -376,6 +377,12 @@ namespace TorroVik.Host
                 default:
                     throw new ArgumentException("\"" + parts[0] + "\" cannot be set");
             }
+        }
+
+        /// <summary>Focuses or leaves an element as the platform does when the user types into it.</summary>
+        static void Focus(VisualElement element, bool focused)
+        {
+            ((IVisualElementController)element).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, focused);
         }
 
         void Answer(string arg)
