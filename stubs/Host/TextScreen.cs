@@ -26,6 +26,7 @@ namespace TorroVik.Host
 
         readonly List<Dialog> dialogs = new List<Dialog>();
         readonly Dictionary<object, string> names = new Dictionary<object, string>();
+        string lastText;
         readonly List<(string label, object target)> targets = new List<(string, object)>();
 
         public TextScreen()
@@ -147,7 +148,7 @@ namespace TorroVik.Host
             {
                 case Label label:
                     string text = label.FormattedText?.ToString() ?? label.Text;
-                    if (!string.IsNullOrWhiteSpace(text)) sb.AppendLine("  " + text.Trim());
+                    if (!string.IsNullOrWhiteSpace(text)) sb.AppendLine("  " + (lastText = text.Trim()));
                     break;
                 case Entry entry:
                     AddTarget(sb, "entry", entry, $"\"{entry.Text}\"", string.IsNullOrEmpty(entry.Placeholder) ? null : $" ({entry.Placeholder})");
@@ -194,7 +195,8 @@ namespace TorroVik.Host
             {
                 CollectNames(view);
                 string name = NameOf(tap) ?? NameOf(view);
-                string caption = FirstText(view);
+                // a tap target without text of its own is named by the label before it
+                string caption = FirstText(view) ?? lastText;
                 targets.Add((name ?? caption, view));
                 sb.AppendLine($"[tap {name ?? "-"}] {caption}");
                 if (element is not Layout) return;
