@@ -18,6 +18,7 @@ namespace TorroVik.Host
     public class AppHost
     {
         static UiThread ui;
+        static AppHost current;
 
         public TextScreen Screen { get; private set; }
 
@@ -43,6 +44,8 @@ namespace TorroVik.Host
             var host = new AppHost();
             ui.Invoke(() =>
             {
+                current?.Screen.Leave();
+                current = host;
                 host.Screen = new TextScreen();
                 host.App = new App(migMag, wig);
                 host.App.SendStart();

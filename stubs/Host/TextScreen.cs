@@ -88,6 +88,16 @@ namespace TorroVik.Host
             return true;
         }
 
+        /// <summary>The app is left: its page disappears and the screen stops taking its dialogs.</summary>
+        public void Leave()
+        {
+            shown?.SendDisappearing();
+            shown = null;
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
+            MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+        }
+
         public string Render()
         {
             EnablePlatform();
