@@ -33,5 +33,33 @@ namespace TorroVik.Tests
             var again = AppHost.Start();
             Assert.Contains("=== MainPage", again.Run("show"));
         }
+    
+        [Fact]
+        public void ASettingIsKeptAcrossARestart()
+        {
+            var host = StartFresh();
+            host.Run("tap Accept");
+            host.Run("menu");
+            Assert.Contains("=== SettingsPage", host.Run("tap Einstellungen"));
+            host.Run("set PickerNorm AWS");
+            host.Stop();
+
+            var again = AppHost.Start();
+            again.Run("menu");
+            Assert.Contains("[picker PickerNorm] = AWS", again.Run("tap Einstellungen"));
+        }
+
+        [Fact]
+        public void AStartWithAMailedSolutionOpensTheWizardOnIt()
+        {
+            string solution = "{\"wizardtype\":\"mag\",\"curveid\":\"2007\",\"workingposition\":\"PB\",\"powersource\":{\"id\":\"1\",\"name\":\"TPS 320i\"},"
+                + "\"metal\":{\"id\":\"fe\",\"scanned\":false,\"tmin\":1,\"tmax\":60},\"wire\":{\"id\":\"G 3Si1\",\"scanned\":false},"
+                + "\"gas\":{\"id\":\"M21 ArC-18\",\"scanned\":false},\"seam\":{\"seamtype\":\"k\",\"parameter\":{\"t\":6.0,\"a\":4.0,\"b\":0.0,\"alpha\":90.0,\"h\":1.0,\"c\":0.0,\"w\":1.0,\"s\":0.0}},"
+                + "\"weldingparams\":[{\"vd\":8.0,\"tp\":25,\"crosssection\":100}]}";
+            var host = StartFresh(migMag: solution);
+            string screen = host.Run("tap Accept");
+            Assert.Contains("=== WizardPage", screen);
+            Assert.Contains("[range SliderVd] 2..8", screen);
+        }
     }
 }
