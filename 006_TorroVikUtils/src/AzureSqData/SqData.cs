@@ -12,7 +12,8 @@ namespace TorroVik.Utils.AzureSqData
 {
     public class SqData
     {
-        private static string baseUrl = "https://sqdata-storage.example/public/";
+        // The storage server's address is a setting: TORROVIK_SQDATA_URL, else the public storage.
+        private static string baseUrl = Environment.GetEnvironmentVariable("TORROVIK_SQDATA_URL") ?? "https://sqdata-storage.example/public/";
         private static string constantsUrl = "constants.xml";
         private static string synergiclynesUrl = "synergiclines.json";
         private static string tagsUrl = "tags.xml";
