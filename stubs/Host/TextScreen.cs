@@ -146,6 +146,7 @@ namespace TorroVik.Host
         {
             string name = NameOf(target);
             targets.Add((name ?? text, target));
+            if (name != null) targets.Add((text, target));
             sb.AppendLine($"[{kind} {name ?? "-"}] {text}{detail}");
         }
 

@@ -49,14 +49,15 @@ namespace TorroVik.Tests
             Assert.Contains("[picker PickerNorm] = AWS", again.Run("tap Einstellungen"));
         }
 
-        [Fact]
-        public void AStartWithAMailedSolutionOpensTheWizardOnIt()
-        {
-            string solution = "{\"wizardtype\":\"mag\",\"curveid\":\"2007\",\"workingposition\":\"PB\",\"powersource\":{\"id\":\"1\",\"name\":\"TPS 320i\"},"
+        internal const string MailedSolution = "{\"wizardtype\":\"mag\",\"curveid\":\"2007\",\"workingposition\":\"PB\",\"powersource\":{\"id\":\"1\",\"name\":\"TPS 320i\"},"
                 + "\"metal\":{\"id\":\"fe\",\"scanned\":false,\"tmin\":1,\"tmax\":60},\"wire\":{\"id\":\"G 3Si1\",\"scanned\":false},"
                 + "\"gas\":{\"id\":\"M21 ArC-18\",\"scanned\":false},\"seam\":{\"seamtype\":\"k\",\"parameter\":{\"t\":6.0,\"a\":4.0,\"b\":0.0,\"alpha\":90.0,\"h\":1.0,\"c\":0.0,\"w\":1.0,\"s\":0.0}},"
                 + "\"weldingparams\":[{\"vd\":8.0,\"tp\":25,\"crosssection\":100}]}";
-            var host = StartFresh(migMag: solution);
+
+        [Fact]
+        public void AStartWithAMailedSolutionOpensTheWizardOnIt()
+        {
+            var host = StartFresh(migMag: MailedSolution);
             string screen = host.Run("tap Accept");
             Assert.Contains("=== WizardPage", screen);
             Assert.Contains("[range SliderVd] 2..8", screen);

@@ -38,6 +38,29 @@ namespace TorroVik.Tests
         }
 
         [Fact]
+        public void WithoutSignInASolutionIsSavedOfflineAndOpenedAgain()
+        {
+            var host = AppShellTests.StartFresh();
+            host.Run("tap Accept");
+            // a solution already stored (as the old-solution import stores it) offers the offline path
+            StoreSolution.SaveMailSerialized(AppShellTests.MailedSolution, "seed");
+            System.Threading.Thread.Sleep(1000);
+            foreach (var command in WizardToResult[1..])
+                host.Run(command);
+
+            Assert.Contains("[button CancelButton] WorkOffline", host.Run("tap Save"));
+            host.Run("tap WorkOffline");
+            host.Run("set InputEntry weld1");
+            host.Run("tap Öffnen");
+            string list = host.Run("tap WorkOffline");
+            Assert.Contains("=== OpenSolutionPage", list);
+            Assert.Contains("2 items", list);
+            Assert.Contains("weld1", list);
+            var row = Regex.Match(list, @"#(\d+) [^\n]*weld1").Groups[1].Value;
+            Assert.Contains("=== WizardPage", host.Run("tap SolutionListView " + row));
+        }
+
+        [Fact]
         public void SeamAreasFollowTheirGeometry()
         {
             // fillet, 90 degrees, throat 4, no reinforcement or gap: a square of 4 halves the rhombus -> a*a
