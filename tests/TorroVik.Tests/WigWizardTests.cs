@@ -18,7 +18,7 @@ namespace TorroVik.Tests
             double.Parse(Regex.Match(screen, @"([\d.]+)\s+Strom\b").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
 
         [Fact]
-        public void WizardRunsFromMaterialToParametersThatFollowTheSpeedAndMailsThem()
+        public void WizardRunsFromMaterialToParametersThatFollowTheSpeedMailsSavesAndOpensThem()
         {
             var host = AppShellTests.StartFresh();
             string screen = "";
@@ -31,7 +31,22 @@ namespace TorroVik.Tests
             Assert.True(Current(screen) > before);
 
             host.Run("tap SendMail");
-            Assert.True(File.Exists(Host.DesktopMail.LastMailPath));
+            string mail = File.ReadAllText(Host.DesktopMail.LastMailPath);
+            string job = Uri.UnescapeDataString(Regex.Match(mail, "wigjob=([^\";#]*)").Groups[1].Value);
+            Assert.Contains("\"SqName\":\"MW 230i\"", job);
+
+            // the mailed job, stored as a solution, offers the offline path: save and open again
+            string folder = Path.Combine(Environment.GetEnvironmentVariable("TORROVIK_DATA"), "WigFolder");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "mailed"), job.Replace("\"StorageName\":null", "\"StorageName\":\"mailed\""));
+            Assert.Contains("[button CancelButton] WorkOffline", host.Run("tap Save"));
+            host.Run("tap WorkOffline");
+            host.Run("set InputEntry tig1");
+            host.Run("tap Öffnen");
+            string list = host.Run("tap WorkOffline");
+            Assert.Contains("2 items", list);
+            var row = Regex.Match(list, @"#(\d+) [^\n]*tig1").Groups[1].Value;
+            Assert.Contains("=== WigWizardPage", host.Run("tap SolutionListView " + row));
         }
     }
 }
