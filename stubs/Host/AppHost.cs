@@ -45,6 +45,8 @@ namespace TorroVik.Host
             ui.Invoke(() =>
             {
                 current?.Screen.Leave();
+                while (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
+                    Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
                 current = host;
                 host.Screen = new TextScreen();
                 host.App = new App(migMag, wig);

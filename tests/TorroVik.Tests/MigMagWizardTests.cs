@@ -44,7 +44,9 @@ namespace TorroVik.Tests
             host.Run("tap Accept");
             // a solution already stored (as the old-solution import stores it) offers the offline path
             StoreSolution.SaveMailSerialized(AppShellTests.MailedSolution, "seed");
-            System.Threading.Thread.Sleep(1000);
+            string folder = Path.Combine(Environment.GetEnvironmentVariable("TORROVIK_DATA"), "MigMagFolder");
+            for (int i = 0; i < 100 && !File.Exists(Path.Combine(folder, "seed")); i++)
+                System.Threading.Thread.Sleep(100);
             foreach (var command in WizardToResult[1..])
                 host.Run(command);
 

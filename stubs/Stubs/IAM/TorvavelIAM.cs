@@ -10,13 +10,16 @@ namespace TorroVik.IAM
     {
         public const string WasLoggedInPropertiesKey = "wasLoggedIn";
 
-        static TorvavelIAM()
+        /// <summary>Never logged in; the running app's "wasLoggedIn" is set to "false" where it is missing.</summary>
+        public static bool IsUserLoggedIn
         {
-            if (Application.Current != null && !Application.Current.Properties.ContainsKey(WasLoggedInPropertiesKey))
-                Application.Current.Properties[WasLoggedInPropertiesKey] = "false";
+            get
+            {
+                if (Application.Current != null && !Application.Current.Properties.ContainsKey(WasLoggedInPropertiesKey))
+                    Application.Current.Properties[WasLoggedInPropertiesKey] = "false";
+                return false;
+            }
         }
-
-        public static bool IsUserLoggedIn => false;
 
         /// <summary>Refuses: Completed is raised with IsAuthenticated false once the caller has subscribed.</summary>
         public static void Login()
