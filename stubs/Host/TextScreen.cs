@@ -61,17 +61,15 @@ namespace TorroVik.Host
 
         static Page PageOnTop(bool withMenu)
         {
+            if (PopupNavigation.Instance.PopupStack.Count > 0)
+                return PopupNavigation.Instance.PopupStack.Last();
+            Page page = App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
+            while (true)
             {
-                if (PopupNavigation.Instance.PopupStack.Count > 0)
-                    return PopupNavigation.Instance.PopupStack.Last();
-                Page page = App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage;
-                while (true)
-                {
-                    if (page is MasterDetailPage md) page = md.IsPresented && withMenu ? md.Master : md.Detail;
-                    else if (page is NavigationPage nav) page = nav.CurrentPage;
-                    else if (page is IPageContainer<Page> container && container.CurrentPage != null) page = container.CurrentPage;
-                    else return page;
-                }
+                if (page is MasterDetailPage md) page = md.IsPresented && withMenu ? md.Master : md.Detail;
+                else if (page is NavigationPage nav) page = nav.CurrentPage;
+                else if (page is IPageContainer<Page> container && container.CurrentPage != null) page = container.CurrentPage;
+                else return page;
             }
         }
 
