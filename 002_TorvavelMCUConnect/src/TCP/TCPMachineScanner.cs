@@ -26,7 +26,8 @@ namespace Torvavel.MCUConnect.TCP
 	{
 		public TCPMachineScanner()
 		{
-			ipAddressToScan = IPAddress.Broadcast;
+			// The broadcast address is a setting (TORROVIK_BROADCAST_ADDRESS), so a search can stay on one machine.
+			ipAddressToScan = IPAddress.TryParse(Environment.GetEnvironmentVariable("TORROVIK_BROADCAST_ADDRESS"), out var address) ? address : IPAddress.Broadcast;
 		}
 		public TCPMachineScanner(IPAddress ipAddressToScan)
 		{
