@@ -65,7 +65,7 @@ namespace TorroVik.Host
                 properties["SettingsOldSolutionsImportVersionV1"] = "true";
             if (properties["SettingsOldSolutionsImportVersionV1"] as string == "true")
             {
-                foreach (var path in Directory.GetFiles(HostFolders.Data, "migmagStorage_*"))
+                foreach (var path in Directory.GetFiles(PCLStorage.FileSystem.AppDataPath, "migmagStorage_*"))
                 {
                     var mmmOld = JsonConvert.DeserializeObject<MigMagModelOld>(File.ReadAllText(path));
                     var ma = new MailObject(mmmOld, "mag");

@@ -27,7 +27,7 @@ namespace TorroVik.Host
 
         public void Mail(string subject, string body, string contentForHtmlAttachment)
         {
-            string folder = Path.Combine(HostFolders.Data, "Mails");
+            string folder = Path.Combine(PCLStorage.FileSystem.AppDataPath, "Mails");
             Directory.CreateDirectory(folder);
             string path = Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + ".mail.html");
             File.WriteAllText(path, "Subject: " + subject + "\n\n" + body + "\n\n--- attachment torrovik.html ---\n" + contentForHtmlAttachment);
@@ -64,7 +64,7 @@ namespace TorroVik.Host
     /// <summary>Device name and id of this machine; the secure store is a file in the data folder.</summary>
     public class DesktopDeviceInformations : IDeviceInformations
     {
-        static string StorePath => Path.Combine(HostFolders.Data, "securestore.json");
+        static string StorePath => Path.Combine(PCLStorage.FileSystem.AppDataPath, "securestore.json");
 
         static Dictionary<string, string> Load() => File.Exists(StorePath)
             ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(StorePath))

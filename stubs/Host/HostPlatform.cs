@@ -146,7 +146,7 @@ namespace TorroVik.Host
     /// <summary>The app's isolated store (image cache) in the data folder's Cache folder.</summary>
     class HostStorage : IIsolatedStorageFile
     {
-        static string Full(string path) => System.IO.Path.Combine(HostFolders.Data, "Cache", path);
+        static string Full(string path) => System.IO.Path.Combine(PCLStorage.FileSystem.AppDataPath, "Cache", path);
 
         public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
 
@@ -171,7 +171,7 @@ namespace TorroVik.Host
     /// <summary>Keeps Application.Properties in a file of the app's data folder, as the phone keeps them.</summary>
     class HostPropertiesStore : IDeserializer
     {
-        static string PathOfStore => System.IO.Path.Combine(HostFolders.Data, "PropertyStore.forms");
+        static string PathOfStore => System.IO.Path.Combine(PCLStorage.FileSystem.AppDataPath, "PropertyStore.forms");
 
         public Task<IDictionary<string, object>> DeserializePropertiesAsync()
         {
@@ -187,22 +187,6 @@ namespace TorroVik.Host
             using var stream = File.Create(PathOfStore);
             new DataContractSerializer(typeof(Dictionary<string, object>)).WriteObject(stream, new Dictionary<string, object>(properties));
             return Task.CompletedTask;
-        }
-    }
-
-    public static class HostFolders
-    {
-        /// <summary>The app's data folder: TORROVIK_DATA, else LocalApplicationData/TorroVik (as the PCLStorage stand-in).</summary>
-        public static string Data
-        {
-            get
-            {
-                string path = Environment.GetEnvironmentVariable("TORROVIK_DATA");
-                if (string.IsNullOrEmpty(path))
-                    path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "TorroVik");
-                Directory.CreateDirectory(path);
-                return path;
-            }
         }
     }
 }

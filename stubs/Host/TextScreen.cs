@@ -127,13 +127,14 @@ namespace TorroVik.Host
             }
         }
 
+        static readonly FieldInfo NamesField = typeof(NameScope).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+            .First(f => f.FieldType == typeof(Dictionary<string, object>));
+
         void CollectNames(Element element)
         {
             if (NameScope.GetNameScope(element) is NameScope scope)
             {
-                var field = typeof(NameScope).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
-                    .First(f => f.FieldType == typeof(Dictionary<string, object>));
-                foreach (var pair in (Dictionary<string, object>)field.GetValue(scope))
+                foreach (var pair in (Dictionary<string, object>)NamesField.GetValue(scope))
                     names[pair.Value] = pair.Key;
             }
         }
@@ -188,16 +189,10 @@ namespace TorroVik.Host
                     sb.AppendLine("[web] " + WebText(web.Source));
                     break;
                 case ListView list:
-                    AddTarget(sb, "list", list, $"{list.ItemsSource?.Cast<object>().Count() ?? 0} items (tap {NameOf(list) ?? "list"} <n>)");
-                    int n = 0;
-                    foreach (var item in list.ItemsSource ?? new object[0])
-                        sb.AppendLine($"  #{n++} {ItemText(list.ItemTemplate, item)}");
+                    AddList(sb, list, list.ItemsSource, list.ItemTemplate);
                     break;
                 case ItemsView itemsView:
-                    AddTarget(sb, "list", itemsView, $"{itemsView.ItemsSource?.Cast<object>().Count() ?? 0} items (tap {NameOf(itemsView) ?? "list"} <n>)");
-                    int m = 0;
-                    foreach (var item in itemsView.ItemsSource ?? new object[0])
-                        sb.AppendLine($"  #{m++} {ItemText(itemsView.ItemTemplate, item)}");
+                    AddList(sb, itemsView, itemsView.ItemsSource, itemsView.ItemTemplate);
                     break;
             }
             if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() is TapGestureRecognizer tap)
@@ -213,6 +208,14 @@ namespace TorroVik.Host
             if (element is ListView || element is ItemsView) return;
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 Walk(child, sb);
+        }
+
+        void AddList(StringBuilder sb, View list, IEnumerable items, DataTemplate template)
+        {
+            var rows = (items ?? new object[0]).Cast<object>().ToList();
+            AddTarget(sb, "list", list, $"{rows.Count} items (tap {NameOf(list) ?? "list"} <n>)");
+            for (int n = 0; n < rows.Count; n++)
+                sb.AppendLine($"  #{n} {ItemText(template, rows[n])}");
         }
 
         static string DisplayOf(Picker picker, object item)

@@ -2,6 +2,7 @@
 // tags.xml from. Listens on 127.0.0.1 only; "<file>?comp=metadata" answers the file's ETag
 // (a hash of its content), "<file>" its content.
 // Usage: dotnet run --project stubs/StorageServer -- [port] [folder]
+// Without a folder it serves the backups that ship with 006 under the server's file names.
 using System;
 using System.IO;
 using System.Linq;
@@ -10,21 +11,32 @@ using System.Security.Cryptography;
 
 class Program
 {
+    static string BackupOf(string name)
+    {
+        string utils = Path.Combine("006_TorroVikUtils", "src");
+        return name switch
+        {
+            "synergiclines.json" => Path.Combine(utils, "SynergicLines", "MigMag", "synergiclines_full.json"),
+            "constants.xml" or "tags.xml" => Path.Combine(utils, "AzureSqData", "BackUpFiles", name),
+            _ => null
+        };
+    }
+
     static void Main(string[] args)
     {
         int port = args.Length > 0 ? int.Parse(args[0]) : 8090;
-        string folder = args.Length > 1 ? args[1] : Path.Combine("stubs", "StorageServer", "files");
+        string folder = args.Length > 1 ? args[1] : null;
         var listener = new HttpListener();
         listener.Prefixes.Add($"http://127.0.0.1:{port}/public/");
         listener.Start();
-        Console.WriteLine($"storage stand-in on http://127.0.0.1:{port}/public/ serving {Path.GetFullPath(folder)}");
+        Console.WriteLine($"storage stand-in on http://127.0.0.1:{port}/public/ serving {(folder == null ? "006's backups" : Path.GetFullPath(folder))}");
         while (true)
         {
             var context = listener.GetContext();
             string name = Path.GetFileName(context.Request.Url.AbsolutePath);
-            string path = Path.Combine(folder, name);
+            string path = folder != null ? Path.Combine(folder, name) : BackupOf(name);
             var response = context.Response;
-            if (name == "" || !File.Exists(path))
+            if (name == "" || path == null || !File.Exists(path))
             {
                 response.StatusCode = 404;
             }
