@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -80,7 +81,7 @@ namespace TorroVik.Host
         }
     }
 
-    class HostPlatformServices : IPlatformServices
+    public class HostPlatformServices : IPlatformServices
     {
         readonly UiThread ui;
 
@@ -116,7 +117,24 @@ namespace TorroVik.Host
 
         public IIsolatedStorageFile GetUserStoreForApplication() => new HostStorage();
 
-        public void OpenUriAction(Uri uri) => Console.WriteLine("[browser] " + uri);
+        /// <summary>The desktop browser that stands for Android's: prints the page's text.</summary>
+        public void OpenUriAction(Uri uri)
+        {
+            Console.WriteLine("[browser] " + uri);
+            try
+            {
+                using var client = new HttpClient();
+                string html = client.GetStringAsync(uri).GetAwaiter().GetResult();
+                LastBrowsedText = Regex.Replace(Regex.Replace(html, "<[^>]*>", " "), @"\s+", " ").Trim();
+            }
+            catch (Exception e)
+            {
+                LastBrowsedText = e.GetBaseException().Message;
+            }
+            Console.WriteLine("[browser] " + LastBrowsedText);
+        }
+
+        public static string LastBrowsedText { get; private set; }
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {

@@ -1,28 +1,22 @@
-// Stand-in for a welding machine (a device, not rebuilt): listens on 127.0.0.1 only and answers the
-// app's discovery request ("@torvavel?@" as a UDP datagram to port 15000) with "@torvavel!@" and
-// its name and id as JSON. Usage: dotnet run --project stubs/Machine -- [name] [id]
+// Starts the welding machine stand-in (StandInMachine.cs) on 127.0.0.1.
+// Usage: dotnet run --project stubs/Machine -- [name] [id] [torvavelnumber] [image version] [platform version]
 using System;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
+using System.Threading;
+using TorroVik.Machine;
 
 class Program
 {
     static void Main(string[] args)
     {
-        string name = args.Length > 0 ? args[0] : "TPS 320i stand-in";
-        string id = args.Length > 1 ? args[1] : "28001234";
-        using var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 15000));
-        Console.WriteLine($"machine stand-in \"{name}\" ({id}) answers discovery on 127.0.0.1:15000");
-        while (true)
-        {
-            IPEndPoint sender = null;
-            byte[] request = udp.Receive(ref sender);
-            if (Encoding.UTF8.GetString(request) != "@torvavel?@") continue;
-            string answer = "@torvavel!@" + "{\"Name\":\"" + name + "\",\"Id\":\"" + id + "\"}";
-            byte[] datagram = Encoding.UTF8.GetBytes(answer);
-            udp.Send(datagram, datagram.Length, sender);
-            Console.WriteLine("discovery from " + sender);
-        }
+        var machine = new StandInMachine();
+        if (args.Length > 0) machine.Name = args[0];
+        if (args.Length > 1) machine.Id = args[1];
+        if (args.Length > 2) machine.TorvavelNumber = args[2];
+        if (args.Length > 3) machine.ImageVersion = args[3];
+        if (args.Length > 4) machine.PlatformVersion = args[4];
+        machine.Start();
+        Console.WriteLine($"machine stand-in \"{machine.Name}\" ({machine.Id}) on 127.0.0.1: discovery UDP 15000, https 443, SpeedNet 4711");
+        Console.WriteLine($"web interface login {machine.Username}/{machine.Password}; pairing QR code: http://127.0.0.1/pair?code={machine.PairingCode}");
+        Thread.Sleep(Timeout.Infinite);
     }
 }
