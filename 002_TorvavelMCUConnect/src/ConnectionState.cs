@@ -9,6 +9,8 @@ namespace Torvavel.MCUConnect
         Connecting,
         Unpaired,
         Bluetooth,
-        Wlan
+        Wlan,
+        WLAN = Wlan,
+        LAN
     }
 }

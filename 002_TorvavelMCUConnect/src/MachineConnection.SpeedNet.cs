@@ -74,6 +74,16 @@ namespace Torvavel.MCUConnect
             return IsPaired;
         }
 
+        /// <summary>The machine of that ID from the last scan with the parameter set added, or a new one.</summary>
+        public static MachineConnection GetConnection(string machineID, string machineName, MachineConnectionParameterset connectionParameterset)
+        {
+            MachineConnection connection;
+            lock (updateMachinesListAsyncIsRunningLock)
+                connection = lastScannedMachineCache.FirstOrDefault(m => m.ID == machineID) ?? new MachineConnection(machineName, machineID);
+            connection.AddConnectionParameterset(connectionParameterset);
+            return connection;
+        }
+
         public Task<T> ProzessSpeednetCommand<T>(string certificate, CancellationToken cancellationToken, SpeedNetBasedModel.MCUCommand<T> command)
             => SpeedNetBasedModel.ProzessSpeednetCommand(this, certificate, cancellationToken, command);
     }

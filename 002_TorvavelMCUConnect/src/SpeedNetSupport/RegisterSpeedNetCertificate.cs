@@ -24,11 +24,30 @@ namespace Torvavel.MCUConnect.SpeedNetSupport
         LocationPermissionForDiscoveryMissing,
         NoCertificateForDiscovery,
         ConnectionCodeFromClientNotAcceptedByCP,
-        WrongUsernameOrPassword
+        WrongUsernameOrPassword,
+        Ok = Success,
+        NotSupported
     }
 
     public static class RegisterSpeedNetCertificate
     {
+        /// <summary>
+        /// Finds a device over Bluetooth to set it up: NotSupported where the phone has no
+        /// Bluetooth, UserCanceled when the search is cancelled, else the first device found.
+        /// </summary>
+        public static async Task<(RegisterSpeedNetCertificateResult Status, MachineConnectionParameterset MCP)> RegisterBluetoothDevice(
+            CancellationToken cancellationToken, Action found, INavigation navigation, bool pairOnly, string deviceName)
+        {
+            var scanner = DependencyService.Get<Bluetooth.BTMachineScanner>();
+            if (scanner == null || !scanner.IsBluetoothAvailable)
+                return (RegisterSpeedNetCertificateResult.NotSupported, null);
+            var results = await scanner.ScanAsync(cancellationToken);
+            if (cancellationToken.IsCancellationRequested || results == null || results.Length == 0)
+                return (RegisterSpeedNetCertificateResult.UserCanceled, null);
+            found?.Invoke();
+            return (RegisterSpeedNetCertificateResult.Ok, results[0]);
+        }
+
         public static async Task<RegisterSpeedNetCertificateResult> ScanAndRegisterAsync(CancellationToken cancellationToken, Action scanned, INavigation navigation, string deviceName)
         {
             string code = await DependencyService.Get<IQRCodeScanner>().ScanCode(false);

@@ -5,7 +5,7 @@ using Torvavel.MCUConnect;
 using Xamarin.Forms;
 using TorroVik.Utils.ArcSensor;
 using TorroVik.Utils.CustomViews;
-using TorroVik.Utils.MVVM;
+using Xamarin.Forms.Xaml;
 
 namespace TorroVik.Utils.ArcSensor {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,7 +1,5 @@
 using Torvavel.MCUConnect;
-using Torvavel.MCUConnect.Model;
 using Torvavel.MCUConnect.SpeedNetSupport;
-using Torvavel.MCUConnect.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

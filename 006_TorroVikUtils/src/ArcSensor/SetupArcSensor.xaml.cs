@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TorroVik.Utils.ArcSensor
 {
-    [XamlFilePath("ArcSensor\\SetupArcSensor.xaml")]
     public partial class SetupArcSensor : ContentPage, IEntertainerPage
     {
         public bool ShowActivityIndicator

@@ -12,7 +12,6 @@ using TorroVik.Utils.CustomViews;
 
 namespace TorroVik.Utils.ArcSensor
 {
-    [XamlFilePath("ArcSensor\\SetupArcSensorWizard.xaml")]
     public partial class SetupArcSensorWizard : ContentPage, IDisposable
     {
        

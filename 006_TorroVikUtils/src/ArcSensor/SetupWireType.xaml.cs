@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using TorroVik.Utils.ArcSensor.SetupArcSensorWizardModel;
+using static TorroVik.Utils.ArcSensor.SetupArcSensorWizardModel;
 using TorroVik.Utils.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

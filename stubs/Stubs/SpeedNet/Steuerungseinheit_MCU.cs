@@ -1,7 +1,7 @@
 // Stand-in for the SpeedNet library (SpeedNetTypesCSharp), which no registry serves. It keeps
 // only the members that the app calls and speaks a small line protocol over TCP: one request line
 // "<command> [base64 argument]" and one answer line "OK [base64 data]" or "ERR <text>".
-// stubs/Machine answers it on 127.0.0.1.
+// stubs/Machine answers it on 127.0.0.1 (the welding machine's MCU and the ArcSensor's SCU).
 using System;
 using System.IO;
 using System.Net;
@@ -12,18 +12,10 @@ using System.Threading.Tasks;
 
 namespace SpeedNetTypesCSharp.Devices
 {
-    public class Steuerungseinheit_MCU : IDisposable
+    public class Steuerungseinheit_MCU : SpeedNetConnection
     {
-        private readonly TcpClient client;
-        private readonly StreamReader reader;
-        private readonly StreamWriter writer;
-
-        private Steuerungseinheit_MCU(TcpClient client)
+        private Steuerungseinheit_MCU(TcpClient client) : base(client)
         {
-            this.client = client;
-            var stream = client.GetStream();
-            reader = new StreamReader(stream, Encoding.ASCII);
-            writer = new StreamWriter(stream, Encoding.ASCII) { AutoFlush = true, NewLine = "\n" };
         }
 
         /// <summary>Connects and presents the device certificate; the machine refuses one it has not paired.</summary>
@@ -62,8 +54,24 @@ namespace SpeedNetTypesCSharp.Devices
 
         public async Task<uint> storeJobsAsync(byte[] jobs, CancellationToken cancellationToken)
             => BitConverter.ToUInt32(await RequestAsync("STOREJOBS", jobs, cancellationToken), 0);
+    }
 
-        private async Task<byte[]> RequestAsync(string command, byte[] argument, CancellationToken cancellationToken)
+    /// <summary>One SpeedNet session: a request line, an answer line.</summary>
+    public abstract class SpeedNetConnection : IDisposable
+    {
+        private readonly TcpClient client;
+        private readonly StreamReader reader;
+        private readonly StreamWriter writer;
+
+        protected SpeedNetConnection(TcpClient client)
+        {
+            this.client = client;
+            var stream = client.GetStream();
+            reader = new StreamReader(stream, Encoding.ASCII);
+            writer = new StreamWriter(stream, Encoding.ASCII) { AutoFlush = true, NewLine = "\n" };
+        }
+
+        protected async Task<byte[]> RequestAsync(string command, byte[] argument, CancellationToken cancellationToken)
         {
             await writer.WriteLineAsync(argument == null ? command : command + " " + Convert.ToBase64String(argument));
             string answer = await reader.ReadLineAsync(cancellationToken) ?? throw new IOException("connection closed");

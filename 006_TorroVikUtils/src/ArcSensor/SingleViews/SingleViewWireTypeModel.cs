@@ -3,10 +3,9 @@ using System.Threading.Tasks;
 using Torvavel.MCUConnect;
 using Torvavel.MCUConnect.SpeedNetSupport;
 using TorroVik.Utils.CustomViews.Popup;
-using TorroVik.Utils.Helper;
 using TorroVik.Utils.Resources;
 using Xamarin.Forms;
-using TorroVik.Utils.ArcSensor.SetupArcSensorWizardModel;
+using static TorroVik.Utils.ArcSensor.SetupArcSensorWizardModel;
 
 namespace TorroVik.Utils.ArcSensor.SingleViews
 {

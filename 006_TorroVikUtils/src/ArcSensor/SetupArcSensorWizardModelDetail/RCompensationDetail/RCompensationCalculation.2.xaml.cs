@@ -11,9 +11,12 @@ namespace TorroVik.Utils.ArcSensor.SetupArcSensorWizardModelDetail.RCompensation
 	/// Seite zur Berechnung eines neuen R-Werts aus Länge und Querschnitt von Schlauchpaket und Massekabel
 	/// sowie der Anzahl der Übergänge
 	/// </summary>
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class RCompensationCalculation : ContentPage
 	{
+		private DecimalEntry Length, CrossSection, LengthMasse, CrossSectionMasse;
+		private Picker TransitionsPicker;
+		private Label Solution;
+
 		private void InitializeComponent()
 		{
 			var resources = new ResourceDictionary();
