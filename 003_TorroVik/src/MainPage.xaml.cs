@@ -137,6 +137,12 @@ namespace TorroVik
                 Application.Current.Properties["SettingsFillerLengthRestWig"] = "7";
             }
 
+            // ArcSensor: the wire types entered last
+            if (!Application.Current.Properties.ContainsKey("ArcSensorLastWireTypes"))
+            {
+                Application.Current.Properties["ArcSensorLastWireTypes"] = "[]";
+            }
+
 
         }
 

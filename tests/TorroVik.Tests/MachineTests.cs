@@ -13,18 +13,30 @@ namespace TorroVik.Tests
 {
     public class MachineTests
     {
-        static readonly Lazy<StandInMachine> machine = new Lazy<StandInMachine>(() =>
-        {
-            Environment.SetEnvironmentVariable("TORROVIK_BROADCAST_ADDRESS", "127.0.0.1");
-            var standIn = new StandInMachine();
-            standIn.Start();
-            return standIn;
-        });
+        static StandInDevice device;
 
-        static StandInMachine Machine => machine.Value;
+        /// <summary>The device stand-in of that kind on 127.0.0.1 (one at a time: they share their ports).</summary>
+        internal static T Device<T>() where T : StandInDevice, new()
+        {
+            if (device is not T)
+            {
+                Environment.SetEnvironmentVariable("TORROVIK_BROADCAST_ADDRESS", "127.0.0.1");
+                device?.Dispose();
+                device = new T();
+                device.Start();
+            }
+            return (T)device;
+        }
+
+        static StandInMachine Machine => Device<StandInMachine>();
+
+        /// <summary>A device as the app stores it: one TCP connection at 127.0.0.1.</summary>
+        internal static MachineConnection StoredConnection(string id) =>
+            new MachineConnection(JToken.Parse("{\"Version\":0,\"Name\":\"m\",\"ID\":\"" + id
+                + "\",\"Services\":[{\"Service\":1,\"Parameter\":{\"Version\":0,\"Address\":\"127.0.0.1\",\"SearchMask\":\"255.255.255.255\"}}]}"));
 
         /// <summary>Shows the screen again until it holds the text (discovery and requests take their time).</summary>
-        static string WaitFor(AppHost host, string text)
+        internal static string WaitFor(AppHost host, string text)
         {
             string screen = host.Run("show");
             for (int i = 0; i < 50 && !screen.Contains(text); i++)
@@ -86,9 +98,7 @@ namespace TorroVik.Tests
         [Fact]
         public async Task BehindTheLicenceCheckAWrongPasswordIsRefusedAndStoredJobsAreListedAgain()
         {
-            // the machine as the app stores it: one TCP connection at 127.0.0.1
-            var connection = new MachineConnection(JToken.Parse("{\"Version\":0,\"Name\":\"m\",\"ID\":\"" + Machine.Id
-                + "\",\"Services\":[{\"Service\":1,\"Parameter\":{\"Version\":0,\"Address\":\"127.0.0.1\",\"SearchMask\":\"255.255.255.255\"}}]}"));
+            var connection = StoredConnection(Machine.Id);
 
             await Assert.ThrowsAsync<XmlException>(() => JobStorageModel.GetJobListAsync(connection, new JobStorageModel.ConnectionPar(Machine.Username, "wrong"), CancellationToken.None));
 

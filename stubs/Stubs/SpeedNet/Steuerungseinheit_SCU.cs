@@ -48,7 +48,8 @@ namespace SpeedNetTypesCSharp.Devices
         public Task setLocationDataAsync(byte[] data, int timeout, CancellationToken cancellationToken) => TextAsync("setLocationData", cancellationToken, data);
         /// <summary>"Success &lt;r&gt;f" or an error text.</summary>
         public Task<string> get_set_rAsync(CancellationToken cancellationToken) => TextAsync("get_set_r", cancellationToken);
-        public Task setResistanceAsync(byte[] resistance, int timeout, CancellationToken cancellationToken) => TextAsync("setResistance", cancellationToken, resistance);
+        /// <summary>The resistance comes as the bytes of a float; it travels as its text.</summary>
+        public Task setResistanceAsync(byte[] resistance, int timeout, CancellationToken cancellationToken) => TextAsync("setResistance", cancellationToken, BitConverter.ToSingle(resistance, 0));
         public Task<string> getTimeSettings_AsTextAsync(int timeout, CancellationToken cancellationToken) => TextAsync("getTimeSettings", cancellationToken);
         public Task<string> timezones_AsTextAsync(int timeout, CancellationToken cancellationToken) => TextAsync("timezones", cancellationToken);
         public Task setTimeSettingsAsync(byte[] settings, int timeout, CancellationToken cancellationToken) => TextAsync("setTimeSettings", cancellationToken, settings);
