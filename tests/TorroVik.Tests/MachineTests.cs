@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using TorroVik.Host;
 using TorroVik.Machine;
 using TorroVik.Utils.JobUpload;
+using TorroVik.Utils.JobUpload.Model;
+using Xamarin.Forms;
 using Torvavel.MCUConnect;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -109,6 +112,19 @@ namespace TorroVik.Tests
             Assert.Equal(3, storage.CurrentJobs.Count);
             Assert.Equal("fillet", Assert.IsType<JobStorageModel.Job>(storage.CurrentJobs[1]).Name);
             Assert.Equal(4, storage.FindEmptySpaceForJobs(3));
+        }
+
+        [Fact]
+        public void AFamilyWithoutMigJobTypeOneGetsNoMigJobs()
+        {
+            var model = new MigWizardUploadModel(2007, "standard", "weld1", new List<double> { 8 }, new List<int> { 100 });
+            var family = new MachineJobtypes.MachineFamily { MigJobType1 = false };
+            Entry[] names = { new Entry { Text = "fillet" } };
+            Switch[] chosen = { new Switch { IsToggled = true } };
+
+            Assert.DoesNotContain("<job", model.GetJobXml(family, names, "A-", new int?[] { 5 }, chosen));
+            family.MigJobType1 = true;
+            Assert.Contains("<job uid=\"5\"><name>A-fillet</name>", model.GetJobXml(family, names, "A-", new int?[] { 5 }, chosen));
         }
     }
 }
