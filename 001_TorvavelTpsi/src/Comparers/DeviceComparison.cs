@@ -11,21 +11,21 @@ internal static class DeviceComparison
   internal static int ComparePcb(Torvavel.Tpsi.Devices.Pcb @this, Torvavel.Tpsi.Devices.Pcb obj, Microsoft.FSharp.Core.Unit unitVar)
   {
     int num;
-    num = string.CompareOrdinal(@this.gj, obj.gj);
+    num = string.CompareOrdinal(@this.name, obj.name);
     if (num >= 0) { if (num > 0) { return num; } else
     {
-      int num2 = string.CompareOrdinal(@this.gk, obj.gk);
+      int num2 = string.CompareOrdinal(@this.articleNumber, obj.articleNumber);
       if (num2 >= 0) { if (num2 > 0) { return num2; } else
       {
-        int num3 = string.CompareOrdinal(@this.gl, obj.gl);
+        int num3 = string.CompareOrdinal(@this.serialNumber, obj.serialNumber);
         if (num3 >= 0) { if (num3 > 0) { return num3; } else
         {
           var genericComparer2 = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-          int num4 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<DateTime>(genericComparer2, @this.gm, obj.gm);
+          int num4 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<DateTime>(genericComparer2, @this.productionDate, obj.productionDate);
           if (num4 >= 0) { if (num4 > 0) { return num4; } else
           {
             var genericComparer3 = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-            return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Software[]>(genericComparer3, @this.gn, obj.gn);
+            return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Software[]>(genericComparer3, @this.software, obj.software);
           } } else return num4;
         } } else return num3;
       } } else return num2;
@@ -34,21 +34,21 @@ internal static class DeviceComparison
 
   internal static int ComparePcbWithComparer(System.Collections.IComparer comp, Torvavel.Tpsi.Devices.Pcb @this, Torvavel.Tpsi.Devices.Pcb objTemp, Microsoft.FSharp.Core.Unit unitVar)
   {
-    int num = string.CompareOrdinal(@this.gj, objTemp.gj);
+    int num = string.CompareOrdinal(@this.name, objTemp.name);
     if (num >= 0) { if (num > 0) { return num; } else
     {
-      int num2 = string.CompareOrdinal(@this.gk, objTemp.gk);
+      int num2 = string.CompareOrdinal(@this.articleNumber, objTemp.articleNumber);
       if (num2 >= 0) { if (num2 > 0) { return num2; } else
       {
-        int num3 = string.CompareOrdinal(@this.gl, objTemp.gl);
+        int num3 = string.CompareOrdinal(@this.serialNumber, objTemp.serialNumber);
         if (num3 >= 0) { if (num3 > 0) { return num3; } else
         {
           var comp2 = comp;
-          int num4 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<DateTime>(comp2, @this.gm, objTemp.gm);
+          int num4 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<DateTime>(comp2, @this.productionDate, objTemp.productionDate);
           if (num4 >= 0) { if (num4 > 0) { return num4; } else
           {
             var comp3 = comp;
-            return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Software[]>(comp3, @this.gn, objTemp.gn);
+            return Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Software[]>(comp3, @this.software, objTemp.software);
           } } else return num4;
         } } else return num3;
       } } else return num2;
@@ -58,19 +58,19 @@ internal static class DeviceComparison
   internal static int CompareDeviceStrings(Torvavel.Tpsi.Devices.Device @this, Torvavel.Tpsi.Devices.Device obj, Microsoft.FSharp.Core.Unit unitVar)
   {
     int num;
-    num = string.CompareOrdinal(@this.gx, obj.gx);
+    num = string.CompareOrdinal(@this.name, obj.name);
     if (num >= 0) { if (num > 0) { return num; } else
     {
-      int num2 = string.CompareOrdinal(@this.gy, obj.gy);
+      int num2 = string.CompareOrdinal(@this.plant, obj.plant);
       if (num2 >= 0) { if (num2 > 0) { return num2; } else
       {
-        int num3 = string.CompareOrdinal(@this.gz, obj.gz);
+        int num3 = string.CompareOrdinal(@this.hall, obj.hall);
         if (num3 >= 0) { if (num3 > 0) { return num3; } else
         {
-          int num4 = string.CompareOrdinal(@this.ha, obj.ha);
+          int num4 = string.CompareOrdinal(@this.cell, obj.cell);
           if (num4 >= 0) { if (num4 > 0) { return num4; } else
           {
-            return string.CompareOrdinal(@this.hb, obj.hb);
+            return string.CompareOrdinal(@this.userItem, obj.userItem);
           } } else return num4;
         } } else return num3;
       } } else return num2;
@@ -83,19 +83,19 @@ internal static class DeviceComparison
     else
     {
       var genericComparer = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-      int num = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Pcb[]>(genericComparer, @this.gt, obj.gt);
+      int num = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Pcb[]>(genericComparer, @this.pcbs, obj.pcbs);
       if (num >= 0) { if (num > 0) { return num; } else
       {
         var genericComparer2 = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-        int num2 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Device[]>(genericComparer2, @this.gu, obj.gu);
+        int num2 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Device[]>(genericComparer2, @this.devices, obj.devices);
         if (num2 >= 0) { if (num2 > 0) { return num2; } else
         {
           var genericComparer3 = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-          int num3 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FunctionPackage[]>(genericComparer3, @this.gv, obj.gv);
+          int num3 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FunctionPackage[]>(genericComparer3, @this.functionPackages, obj.functionPackages);
           if (num3 >= 0) { if (num3 > 0) { return num3; } else
           {
             int num4;
-            num4 = string.CompareOrdinal(@this.gw, obj.gw);
+            num4 = string.CompareOrdinal(@this.picture, obj.picture);
             if (num4 >= 0) { if (num4 > 0) { return num4; } else
             {
               return CompareDeviceStrings(@this, obj, null);
@@ -109,20 +109,20 @@ internal static class DeviceComparison
   internal static int CompareDeviceExtended(Torvavel.Tpsi.Devices.Device @this, Torvavel.Tpsi.Devices.Device obj, Microsoft.FSharp.Core.Unit unitVar)
   {
     int num;
-    num = string.CompareOrdinal(@this.go, obj.go);
+    num = string.CompareOrdinal(@this.model, obj.model);
     if (num >= 0) { if (num > 0) { return num; } else
     {
-      int num2 = string.CompareOrdinal(@this.gp, obj.gp);
+      int num2 = string.CompareOrdinal(@this.articleNumber, obj.articleNumber);
       if (num2 >= 0) { if (num2 > 0) { return num2; } else
       {
-        int num3 = string.CompareOrdinal(@this.gq, obj.gq);
+        int num3 = string.CompareOrdinal(@this.serialNumber, obj.serialNumber);
         if (num3 >= 0) { if (num3 > 0) { return num3; } else
         {
           var genericComparer2 = Microsoft.FSharp.Core.LanguagePrimitives.GenericComparer;
-          int num4 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<DateTime>(genericComparer2, @this.gr, obj.gr);
+          int num4 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<DateTime>(genericComparer2, @this.productionDate, obj.productionDate);
           if (num4 >= 0) { if (num4 > 0) { return num4; } else
           {
-            int num5 = string.CompareOrdinal(@this.gs, obj.gs);
+            int num5 = string.CompareOrdinal(@this.type, obj.type);
             if (num5 >= 0)
             {
               return CompareDeviceRest(@this, obj, num5, null);
@@ -135,19 +135,19 @@ internal static class DeviceComparison
 
   internal static int CompareDeviceStringsOrdinal(Torvavel.Tpsi.Devices.Device @this, Torvavel.Tpsi.Devices.Device objTemp, Microsoft.FSharp.Core.Unit unitVar)
   {
-    int num = string.CompareOrdinal(@this.gx, objTemp.gx);
+    int num = string.CompareOrdinal(@this.name, objTemp.name);
     if (num >= 0) { if (num > 0) { return num; } else
     {
-      int num2 = string.CompareOrdinal(@this.gy, objTemp.gy);
+      int num2 = string.CompareOrdinal(@this.plant, objTemp.plant);
       if (num2 >= 0) { if (num2 > 0) { return num2; } else
       {
-        int num3 = string.CompareOrdinal(@this.gz, objTemp.gz);
+        int num3 = string.CompareOrdinal(@this.hall, objTemp.hall);
         if (num3 >= 0) { if (num3 > 0) { return num3; } else
         {
-          int num4 = string.CompareOrdinal(@this.ha, objTemp.ha);
+          int num4 = string.CompareOrdinal(@this.cell, objTemp.cell);
           if (num4 >= 0) { if (num4 > 0) { return num4; } else
           {
-            return string.CompareOrdinal(@this.hb, objTemp.hb);
+            return string.CompareOrdinal(@this.userItem, objTemp.userItem);
           } } else return num4;
         } } else return num3;
       } } else return num2;
@@ -160,18 +160,18 @@ internal static class DeviceComparison
     else
     {
       var comp2 = comp;
-      int num = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Pcb[]>(comp2, @this.gt, objTemp.gt);
+      int num = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Pcb[]>(comp2, @this.pcbs, objTemp.pcbs);
       if (num >= 0) { if (num > 0) { return num; } else
       {
         var comp3 = comp;
-        int num2 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Device[]>(comp3, @this.gu, objTemp.gu);
+        int num2 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<Device[]>(comp3, @this.devices, objTemp.devices);
         if (num2 >= 0) { if (num2 > 0) { return num2; } else
         {
           var comp4 = comp;
-          int num3 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FunctionPackage[]>(comp4, @this.gv, objTemp.gv);
+          int num3 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<FunctionPackage[]>(comp4, @this.functionPackages, objTemp.functionPackages);
           if (num3 >= 0) { if (num3 > 0) { return num3; } else
           {
-            int num4 = string.CompareOrdinal(@this.gw, objTemp.gw);
+            int num4 = string.CompareOrdinal(@this.picture, objTemp.picture);
             if (num4 >= 0) { if (num4 > 0) { return num4; } else
             {
               return CompareDeviceStringsOrdinal(@this, objTemp, null);
@@ -184,20 +184,20 @@ internal static class DeviceComparison
 
   internal static int CompareDeviceExtendedWithComparer(System.Collections.IComparer comp, Torvavel.Tpsi.Devices.Device @this, Torvavel.Tpsi.Devices.Device objTemp, Microsoft.FSharp.Core.Unit unitVar)
   {
-    int num = string.CompareOrdinal(@this.go, objTemp.go);
+    int num = string.CompareOrdinal(@this.model, objTemp.model);
     if (num >= 0) { if (num > 0) { return num; } else
     {
-      int num2 = string.CompareOrdinal(@this.gp, objTemp.gp);
+      int num2 = string.CompareOrdinal(@this.articleNumber, objTemp.articleNumber);
       if (num2 >= 0) { if (num2 > 0) { return num2; } else
       {
-        int num3 = string.CompareOrdinal(@this.gq, objTemp.gq);
+        int num3 = string.CompareOrdinal(@this.serialNumber, objTemp.serialNumber);
         if (num3 >= 0) { if (num3 > 0) { return num3; } else
         {
           var comp2 = comp;
-          int num4 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<DateTime>(comp2, @this.gr, objTemp.gr);
+          int num4 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericComparisonWithComparerIntrinsic<DateTime>(comp2, @this.productionDate, objTemp.productionDate);
           if (num4 >= 0) { if (num4 > 0) { return num4; } else
           {
-            int num5 = string.CompareOrdinal(@this.gs, objTemp.gs);
+            int num5 = string.CompareOrdinal(@this.type, objTemp.type);
             if (num5 >= 0)
             {
               return CompareDeviceRestWithComparer(comp, @this, objTemp, num5, null);
@@ -212,14 +212,14 @@ internal static class DeviceComparison
   {
     int num = 0;
     int num2 = -1640531527;
-    string text = @this.hb;
+    string text = @this.userItem;
     int num3; if (text != null)
     {
       num3 = text.GetHashCode();
     } else num3 = 0;
     num = num2 + (num3 + (((num) << 6) + ((num) >> 2)));
     int num4 = -1640531527;
-    text = @this.ha;
+    text = @this.cell;
     int num5;
     if (text != null)
     {
@@ -227,28 +227,28 @@ internal static class DeviceComparison
     } else num5 = 0;
     num = num4 + (num5 + (((num) << 6) + ((num) >> 2)));
     int num6 = -1640531527;
-    text = @this.gz;
+    text = @this.hall;
     int num7; if (text != null)
     {
       num7 = text.GetHashCode();
     } else num7 = 0;
     num = num6 + (num7 + (((num) << 6) + ((num) >> 2)));
     int num8 = -1640531527;
-    text = @this.gy;
+    text = @this.plant;
     int num9; if (text != null)
     {
       num9 = text.GetHashCode();
     } else num9 = 0;
     num = num8 + (num9 + (((num) << 6) + ((num) >> 2)));
     int num10 = -1640531527;
-    text = @this.gx;
+    text = @this.name;
     int num11; if (text != null)
     {
       num11 = text.GetHashCode();
     } else num11 = 0;
     num = num10 + (num11 + (((num) << 6) + ((num) >> 2)));
     int num12 = -1640531527;
-    text = @this.gw;
+    text = @this.picture;
     int num13; if (text != null)
     {
       num13 = text.GetHashCode();
@@ -256,18 +256,18 @@ internal static class DeviceComparison
     num = num12 + (num13 + (((num) << 6) + ((num) >> 2)));
     var comp2 = comp;
     int num14 =
-    Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FunctionPackage[]>(comp2, @this.gv);
+    Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<FunctionPackage[]>(comp2, @this.functionPackages);
     num = -1640531527 + (num14 + (((num) << 6) + ((num) >> 2)));
     var comp3 = comp;
     int num15 =
-    Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Device[]>(comp3, @this.gu);
+    Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Device[]>(comp3, @this.devices);
     num = -1640531527 + (num15 + (((num) << 6) + ((num) >> 2)));
     var comp4 = comp;
     int num16 =
-    Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Pcb[]>(comp4, @this.gt);
+    Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<Pcb[]>(comp4, @this.pcbs);
     num = -1640531527 + (num16 + (((num) << 6) + ((num) >> 2)));
     int num17 = -1640531527;
-    text = @this.gs;
+    text = @this.type;
     int num18;
     if (text != null)
     {
@@ -276,10 +276,10 @@ internal static class DeviceComparison
     num = num17 + (num18 + (((num) << 6) + ((num) >> 2)));
     var comp5 = comp;
     int num19 =
-    Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp5, @this.gr);
+    Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericHashWithComparerIntrinsic<DateTime>(comp5, @this.productionDate);
     num = -1640531527 + (num19 + (((num) << 6) + ((num) >> 2)));
     int num20 = -1640531527;
-    text = @this.gq;
+    text = @this.serialNumber;
     int num21;
     if (text != null)
     {
@@ -287,14 +287,14 @@ internal static class DeviceComparison
     } else num21 = 0;
     num = num20 + (num21 + (((num) << 6) + ((num) >> 2)));
     int num22 = -1640531527;
-    text = @this.gp;
+    text = @this.articleNumber;
     int num23; if (text != null)
     {
       num23 = text.GetHashCode();
     } else num23 = 0;
     num = num22 + (num23 + (((num) << 6) + ((num) >> 2)));
     int num24 = -1640531527;
-    text = @this.go;
+    text = @this.model;
     int num25; if (text != null)
     {
       num25 = text.GetHashCode();
@@ -305,33 +305,33 @@ internal static class DeviceComparison
   internal static bool AreDevicesEqualWithComparer(Torvavel.Tpsi.Devices.Device @this, Torvavel.Tpsi.Devices.Device that, System.Collections.IEqualityComparer comp, Microsoft.FSharp.Core.Unit unitVar)
   {
     var comp2 = comp;
-    bool flag = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Pcb[]>(comp2, @this.gt, that.gt);
+    bool flag = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Pcb[]>(comp2, @this.pcbs, that.pcbs);
     if (flag)
     {
       var comp3 = comp;
-      bool flag2 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Device[]>(comp3, @this.gu, that.gu);
+      bool flag2 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<Device[]>(comp3, @this.devices, that.devices);
       if (flag2)
       {
         var comp4 = comp;
-        bool flag3 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FunctionPackage[]>(comp4, @this.gv, that.gv);
+        bool flag3 = Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityWithComparerIntrinsic<FunctionPackage[]>(comp4, @this.functionPackages, that.functionPackages);
         if (flag3)
         {
-          bool flag4 = string.Equals(@this.gw, that.gw);
+          bool flag4 = string.Equals(@this.picture, that.picture);
           if (flag4)
           {
-            bool flag5 = string.Equals(@this.gx, that.gx);
+            bool flag5 = string.Equals(@this.name, that.name);
             if (flag5)
             {
-              bool flag6 = string.Equals(@this.gy, that.gy);
+              bool flag6 = string.Equals(@this.plant, that.plant);
               if (flag6)
               {
-                bool flag7 = string.Equals(@this.gz, that.gz);
+                bool flag7 = string.Equals(@this.hall, that.hall);
                 if (flag7)
                 {
-                  bool flag8 = string.Equals(@this.ha, that.ha);
+                  bool flag8 = string.Equals(@this.cell, that.cell);
                   if (flag8)
                   {
-                    return string.Equals(@this.hb, that.hb);
+                    return string.Equals(@this.userItem, that.userItem);
                   } else return false;
                 } else return false;
               } else return false;
@@ -344,37 +344,37 @@ internal static class DeviceComparison
 
   internal static bool AreDevicesEqual(Torvavel.Tpsi.Devices.Device @this, Torvavel.Tpsi.Devices.Device obj, Microsoft.FSharp.Core.Unit unitVar)
   {
-    bool flag = string.Equals(@this.gs, obj.gs);
+    bool flag = string.Equals(@this.type, obj.type);
     if (flag)
     {
       bool flag2 =
-      Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Pcb[]>(@this.gt, obj.gt);
+      Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Pcb[]>(@this.pcbs, obj.pcbs);
       if (flag2)
       {
         bool flag3 =
-        Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Device[]>(@this.gu, obj.gu);
+        Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<Device[]>(@this.devices, obj.devices);
         if (flag3)
         {
           bool flag4 =
-          Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FunctionPackage[]>(@this.gv, obj.gv);
+          Microsoft.FSharp.Core.LanguagePrimitives.HashCompare.GenericEqualityERIntrinsic<FunctionPackage[]>(@this.functionPackages, obj.functionPackages);
           if (flag4)
           {
-            bool flag5 = string.Equals(@this.gw, obj.gw);
+            bool flag5 = string.Equals(@this.picture, obj.picture);
             if (flag5)
             {
-              bool flag6 = string.Equals(@this.gx, obj.gx);
+              bool flag6 = string.Equals(@this.name, obj.name);
               if (flag6)
               {
-                bool flag7 = string.Equals(@this.gy, obj.gy);
+                bool flag7 = string.Equals(@this.plant, obj.plant);
                 if (flag7)
                 {
-                  bool flag8 = string.Equals(@this.gz, obj.gz);
+                  bool flag8 = string.Equals(@this.hall, obj.hall);
                   if (flag8)
                   {
-                    bool flag9 = string.Equals(@this.ha, obj.ha);
+                    bool flag9 = string.Equals(@this.cell, obj.cell);
                     if (flag9)
                     {
-                      return string.Equals(@this.hb, obj.hb);
+                      return string.Equals(@this.userItem, obj.userItem);
                     } else return false;
                   } else return false;
                 } else return false;

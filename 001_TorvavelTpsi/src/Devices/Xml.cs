@@ -9,6 +9,19 @@ namespace Torvavel.Tpsi.Devices
 {
   public static partial class Xml
   {
+    /// <summary>The text of a productiondate element as a date; none, or text that is no date, gives DateTime.MinValue.</summary>
+    internal static DateTime getProductionDate(FSharpOption<XmlElement> productionDate)
+    {
+      return productionDate != null && DateTime.TryParse(productionDate.Value.XElement.Value, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var date)
+        ? date : DateTime.MinValue;
+    }
+
+    /// <summary>A licence (lic element): its id attribute, and its text as the name.</summary>
+    internal static FunctionPackage ParseFunctionPackage(XmlElement lic)
+    {
+      return new FunctionPackage(lic.XElement.Attribute("id")?.Value ?? "", lic.XElement.Value);
+    }
+
     internal static Software ParseSoftware(XmlElement software)
     {
       string item;
