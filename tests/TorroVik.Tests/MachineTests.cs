@@ -80,6 +80,7 @@ namespace TorroVik.Tests
         [InlineData("9,999,999", "2.3.0-19005", "JobUpload UnknownMachine")]
         public void SendToMachineChecksFamilyImageVersionAndJobLicence(string torvavelNumber, string image, string message)
         {
+            (string shippedNumber, string shippedImage) = (Machine.TorvavelNumber, Machine.ImageVersion);
             Machine.TorvavelNumber = torvavelNumber;
             Machine.ImageVersion = image;
             try
@@ -93,8 +94,7 @@ namespace TorroVik.Tests
             }
             finally
             {
-                Machine.TorvavelNumber = new StandInMachine().TorvavelNumber;
-                Machine.ImageVersion = new StandInMachine().ImageVersion;
+                (Machine.TorvavelNumber, Machine.ImageVersion) = (shippedNumber, shippedImage);
             }
         }
 

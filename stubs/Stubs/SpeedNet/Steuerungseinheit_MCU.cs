@@ -19,22 +19,8 @@ namespace SpeedNetTypesCSharp.Devices
         }
 
         /// <summary>Connects and presents the device certificate; the machine refuses one it has not paired.</summary>
-        public static async Task<Steuerungseinheit_MCU> ConnectAsync(IPEndPoint endPoint, string certificate, CancellationToken cancellationToken)
-        {
-            var client = new TcpClient();
-            await client.ConnectAsync(endPoint.Address, endPoint.Port, cancellationToken);
-            var mcu = new Steuerungseinheit_MCU(client);
-            try
-            {
-                await mcu.RequestAsync("HELLO", Encoding.UTF8.GetBytes(certificate ?? ""), cancellationToken);
-            }
-            catch
-            {
-                mcu.Dispose();
-                throw;
-            }
-            return mcu;
-        }
+        public static Task<Steuerungseinheit_MCU> ConnectAsync(IPEndPoint endPoint, string certificate, CancellationToken cancellationToken)
+            => OpenAsync(endPoint, certificate, client => new Steuerungseinheit_MCU(client), cancellationToken);
 
         /// <summary>Asks the machine to accept the certificate with the code that it shows; throws IOException when it refuses.</summary>
         public static async Task PairAsync(IPEndPoint endPoint, string certificate, string code, string deviceName, CancellationToken cancellationToken)
@@ -69,6 +55,25 @@ namespace SpeedNetTypesCSharp.Devices
             var stream = client.GetStream();
             reader = new StreamReader(stream, Encoding.ASCII);
             writer = new StreamWriter(stream, Encoding.ASCII) { AutoFlush = true, NewLine = "\n" };
+        }
+
+        /// <summary>Connects and presents the device certificate (HELLO); the session is closed again when the device refuses it.</summary>
+        protected static async Task<T> OpenAsync<T>(IPEndPoint endPoint, string certificate, Func<TcpClient, T> create, CancellationToken cancellationToken)
+            where T : SpeedNetConnection
+        {
+            var client = new TcpClient();
+            await client.ConnectAsync(endPoint.Address, endPoint.Port, cancellationToken);
+            T connection = create(client);
+            try
+            {
+                await connection.RequestAsync("HELLO", Encoding.UTF8.GetBytes(certificate ?? ""), cancellationToken);
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
+            return connection;
         }
 
         protected async Task<byte[]> RequestAsync(string command, byte[] argument, CancellationToken cancellationToken)

@@ -18,22 +18,8 @@ namespace SpeedNetTypesCSharp.Devices
         }
 
         /// <summary>Connects and presents the device certificate, as the MCU does.</summary>
-        public static async Task<Steuerungseinheit_SCU> ConnectAsync(IPEndPoint endPoint, string certificate, CancellationToken cancellationToken)
-        {
-            var client = new TcpClient();
-            await client.ConnectAsync(endPoint.Address, endPoint.Port, cancellationToken);
-            var scu = new Steuerungseinheit_SCU(client);
-            try
-            {
-                await scu.TextAsync("HELLO", cancellationToken, certificate ?? "");
-            }
-            catch
-            {
-                scu.Dispose();
-                throw;
-            }
-            return scu;
-        }
+        public static Task<Steuerungseinheit_SCU> ConnectAsync(IPEndPoint endPoint, string certificate, CancellationToken cancellationToken)
+            => OpenAsync(endPoint, certificate, client => new Steuerungseinheit_SCU(client), cancellationToken);
 
         private async Task<string> TextAsync(string command, CancellationToken cancellationToken, params object[] arguments)
         {
