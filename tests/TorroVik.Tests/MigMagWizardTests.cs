@@ -63,6 +63,29 @@ namespace TorroVik.Tests
         }
 
         [Fact]
+        public void SignedInASolutionIsSavedInTheProjectManagerAndOpenedFromTheStartPage()
+        {
+            var host = AppShellTests.StartFresh();
+            string screen = "";
+            foreach (var command in WizardToResult)
+                screen = host.Run(command);
+            string result = Regex.Match(screen, @"\[range SliderVd\][^\n]*").Value;
+            Assert.Contains("[button SaveButton] Login", host.Run("tap Save"));
+            host.Run("tap Login");
+            Assert.Contains("=== WizardPage", host.Run("set InputEntry online1"));
+            host.Stop();
+
+            // a new start asks to log in again; the start page's list holds the wizard's solution
+            var again = Host.AppHost.Start();
+            again.Run("tap tapMigMagWizard");
+            again.Run("tap Öffnen");
+            Assert.Contains("#0 online1", again.Run("tap Login"));
+            screen = again.Run("tap list 0");
+            Assert.Contains("=== WizardPage", screen);
+            Assert.Contains(result, screen);
+        }
+
+        [Fact]
         public void SeamAreasFollowTheirGeometry()
         {
             // fillet, 90 degrees, throat 4, no reinforcement or gap: a square of 4 halves the rhombus -> a*a

@@ -1,6 +1,7 @@
-// Stand-in for the sign-in service (TorroVik.IAM), which is not rebuilt: nobody is logged in and
-// every login is refused, so the wizards take their offline paths. It keeps the app property
-// "wasLoggedIn" that the wizards read ("false" here, as no login ever succeeds).
+// Stand-in for the sign-in service (TorroVik.IAM), which is not rebuilt: Login signs a stand-in
+// account in at once (no credentials checked, no server), and the user stays signed in until the
+// app ends. It keeps the app property "wasLoggedIn" that the wizards read: "true" once a login has
+// succeeded, so that a new start asks to log in again.
 using Xamarin.Auth;
 using Xamarin.Forms;
 
@@ -10,20 +11,26 @@ namespace TorroVik.IAM
     {
         public const string WasLoggedInPropertiesKey = "wasLoggedIn";
 
-        /// <summary>Never logged in; the running app's "wasLoggedIn" is set to "false" where it is missing.</summary>
+        static Application signedInApp;
+
+        /// <summary>Signed in from a Login until the app ends; the running app's "wasLoggedIn" is set to "false" where it is missing.</summary>
         public static bool IsUserLoggedIn
         {
             get
             {
                 if (Application.Current != null && !Application.Current.Properties.ContainsKey(WasLoggedInPropertiesKey))
                     Application.Current.Properties[WasLoggedInPropertiesKey] = "false";
-                return false;
+                return signedInApp != null && signedInApp == Application.Current;
             }
         }
 
-        /// <summary>Refuses: Completed is raised with IsAuthenticated false once the caller has subscribed.</summary>
+        /// <summary>Signs in: Completed is raised with IsAuthenticated true once the caller has subscribed.</summary>
         public static void Login()
-            => Device.BeginInvokeOnMainThread(() => AuthenticationState.Authenticator.OnCancelled());
+        {
+            signedInApp = Application.Current;
+            Application.Current.Properties[WasLoggedInPropertiesKey] = "true";
+            Device.BeginInvokeOnMainThread(() => AuthenticationState.Authenticator.OnSucceeded());
+        }
     }
 
     public static class AuthenticationState

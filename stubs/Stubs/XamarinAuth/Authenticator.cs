@@ -8,8 +8,6 @@ namespace Xamarin.Auth
         public event EventHandler<AuthenticatorCompletedEventArgs> Completed;
 
         public void OnSucceeded() => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(true));
-
-        public void OnCancelled() => Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(false));
     }
 
     public class AuthenticatorCompletedEventArgs : EventArgs
