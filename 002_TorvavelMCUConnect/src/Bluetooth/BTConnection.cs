@@ -303,9 +303,9 @@ namespace Torvavel.MCUConnect.Bluetooth
                 return false;
 
             packetConverter.MaxDataLength = BTPacketConverter.InitialMaxDataLength;
-            if (lastMaxDataLengthValues.ContainsKey(actualBlueToothID))
+            if (lastMaxDataLengthValues.ContainsKey(blueToothID))
             {
-                var maxDataLengthValue = lastMaxDataLengthValues[actualBlueToothID];
+                var maxDataLengthValue = lastMaxDataLengthValues[blueToothID];
                 if (maxDataLengthValue.AgeInSeconds <= 300.0)
                     packetConverter.MaxDataLength = maxDataLengthValue.Value;
             }
