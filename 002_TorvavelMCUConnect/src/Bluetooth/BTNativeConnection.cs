@@ -24,7 +24,7 @@ namespace Torvavel.MCUConnect.Bluetooth
         }
         ~BTNativeConnection()
         {
-            Dispose(true);
+            Dispose(false);
         }
         public abstract void StartConnectingToMachine(object blueToothID);
         public event BTConnectionEventHandler ConnectedToMachine;
