@@ -33,10 +33,10 @@ namespace Torvavel.MCUConnect
         #endregion Platform Dependent in Inheriting Classes
 
         /// <summary>
-        /// Starts signaled, so waiting on it does not block before the loop has reset it. The loop
-        /// resets it on entry and sets it again in its final cleanup.
+        /// Starts unsignaled, so waiting on it blocks until the loop has finished. The loop
+        /// resets it on entry and sets it in its final cleanup.
         /// </summary>
-        readonly System.Threading.ManualResetEvent listeningForClientConnectionLoopFinished = new System.Threading.ManualResetEvent(true);
+        readonly System.Threading.ManualResetEvent listeningForClientConnectionLoopFinished = new System.Threading.ManualResetEvent(false);
 
         public LocalHostServer(MachineConnectionParameterset connectionParameterset, int preferedLocalPort)
         {
@@ -146,8 +146,11 @@ namespace Torvavel.MCUConnect
 
                     if (client != null)
                     {
-                        var router = GetNewRouter(client, NativeRouterFinished);
-                        lock (nativeRouter) nativeRouter.Add(router);
+                        lock (nativeRouter)
+                        {
+                            var router = GetNewRouter(client, NativeRouterFinished);
+                            nativeRouter.Add(router);
+                        }
                     }
                 }
             }
@@ -156,10 +159,15 @@ namespace Torvavel.MCUConnect
             }
             finally    //Aufräumarbeiten im Falle meines Todes...
             {
-                // Iterates a snapshot, so callbacks that remove routers do not change the sequence
-                // being disposed.
-                foreach (var r in nativeRouter.ToArray()) r.Dispose();
-                nativeRouter.Clear();
+                // Takes a snapshot and clears the list under the lock, so callbacks that remove
+                // routers do not change the sequence being disposed or dispose them again.
+                Router[] remaining;
+                lock (nativeRouter)
+                {
+                    remaining = nativeRouter.ToArray();
+                    nativeRouter.Clear();
+                }
+                foreach (var r in remaining) r.Dispose();
 
                 this.listeningForClientConnectionLoopFinished.Set();
             }
