@@ -138,8 +138,10 @@ namespace Torvavel.MCUConnect.SpeedNetSupport
 
         public static byte[] CalculateSHA1(byte[] data)
         {
-            System.Security.Cryptography.SHA1CryptoServiceProvider sha1 = new System.Security.Cryptography.SHA1CryptoServiceProvider();
-            return sha1.ComputeHash(data);
+            using (System.Security.Cryptography.SHA1CryptoServiceProvider sha1 = new System.Security.Cryptography.SHA1CryptoServiceProvider())
+            {
+                return sha1.ComputeHash(data);
+            }
         }
 
         public static bool BCVerification(byte[] data, BigInteger[] sign, ECPublicKeyParameters publicKey_ca)
