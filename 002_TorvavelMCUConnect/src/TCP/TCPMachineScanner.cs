@@ -140,6 +140,7 @@ namespace Torvavel.MCUConnect.TCP
 			UdpClient receiver = new UdpClient();
 			receiver.EnableBroadcast = address.Equals(IPAddress.Broadcast) || (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && address.GetAddressBytes()[3] == 255);
 			Timer timeout = null;
+			CancellationTokenRegistration registration = default(CancellationTokenRegistration);
 			try
 			{
 				byte[] datagram = Encoding.UTF8.GetBytes(requestSign);
@@ -149,7 +150,7 @@ namespace Torvavel.MCUConnect.TCP
 				int sended = await receiver.SendAsync(datagram, datagram.Length, receiverEndPoint);
 				// Closing the socket makes the awaited ReceiveAsync throw, which is how
 				// cancellation ends the loop.
-				cancellation.Register(() =>
+				registration = cancellation.Register(() =>
 									  {
 										  try { receiver.Close(); }
 										  catch (SocketException) { }
@@ -188,6 +189,11 @@ namespace Torvavel.MCUConnect.TCP
 				if (timeout != null)
 				{
 					timeout.Dispose();
+				}
+				registration.Dispose();
+				if (receiver != null)
+				{
+					receiver.Close();
 				}
 			}
 			return foundOne;
