@@ -9,6 +9,7 @@
  */
 using System;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 
 namespace Torvavel.MCUConnect.UI
@@ -23,6 +24,11 @@ namespace Torvavel.MCUConnect.UI
 		/// so changing this scales every wait, e.g. 0.5 would halve the first ten-second pause.
 		/// </summary>
 		const double timerInterval = 1; // 1.0 sec
+
+		/// <summary>
+		/// The token of the timer that currently owns each indicator's label.
+		/// </summary>
+		static readonly ConditionalWeakTable<ActivityIndicator, object> timerTokens = new ConditionalWeakTable<ActivityIndicator, object>();
 
 		static readonly string[] cheekiness = new[] {
 			"Still waiting...",
@@ -245,10 +251,20 @@ namespace Torvavel.MCUConnect.UI
 			double showNextDisplay = 10; // have mercy!
 			smartAlek.Text = "";
 
+			// A newer start takes over the indicator, and older timers end on their next tick.
+			object token = new object();
+			timerTokens.Remove(indicator);
+			timerTokens.Add(indicator, token);
+
 			// The callback's return value decides whether the timer fires again; returning false
 			// ends it, which is how stopping the indicator stops the rotation.
 			Device.StartTimer(TimeSpan.FromSeconds(timerInterval), () =>
 			{
+				object current;
+				if (!timerTokens.TryGetValue(indicator, out current) || current != token)
+				{
+					return false;
+				}
 				// Decrementing before the check means a countdown of 1 expires on the very next
 				// tick.
 				showNextDisplay--;
