@@ -270,9 +270,9 @@ namespace Torvavel.MCUConnect.UI
                     }
                     break;
                 case NotifyCollectionChangedAction.Reset:
-                    foreach (var listViewItem in ListViewItems)
+                    foreach (var listViewItem in ListViewItems.OfType<MachineConnectionListViewItem>())
                     {
-                        listViewItem.PropertyChanged -= MachineConnectionPropertyCanged;
+                        listViewItem.Connection.PropertyChanged -= MachineConnectionPropertyCanged;
                     }
                     ListViewItems.Clear();
                     break;
@@ -284,8 +284,8 @@ namespace Torvavel.MCUConnect.UI
 
         private void AddMachine(MachineConnection machineConnection)
         {
-            // A connection that shares no service flag with the filter gets no row.
-            if ((machineConnection.Services & servicesFilter) == 0)
+            // With a filter set, a connection that shares no service flag with it gets no row.
+            if ((servicesFilter != 0) && ((machineConnection.Services & servicesFilter) == 0))
             {
                 return;
             }
