@@ -16,7 +16,7 @@ namespace TorroVik.Droid.DSImplementations
         {
             var mBluetoothAdapter = Android.Bluetooth.BluetoothAdapter.DefaultAdapter;
 
-            if (mBluetoothAdapter.BluetoothLeAdvertiser != null) {
+            if (Android.App.Application.Context.PackageManager.HasSystemFeature(Android.Content.PM.PackageManager.FeatureBluetoothLe)) {
                 return true;
             }
             else{
