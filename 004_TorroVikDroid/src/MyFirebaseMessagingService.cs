@@ -19,10 +19,10 @@ namespace TorroVik.Droid
 
         public override void OnMessageReceived(RemoteMessage message)
         {
-            var body = message.GetNotification().Body;
-            var title = message.GetNotification().Title;
+            var body = message.GetNotification()?.Body;
+            var title = message.GetNotification()?.Title;
 
-            Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
             {
                 SendNotification(title, body, message.Data);
             });
