@@ -35,6 +35,14 @@ namespace TorroVik.Droid
     {
         static readonly string TAG = "X:" + typeof(SplashActivity).Name;
 
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            // check orientation
+            CheckOrientation();
+
+            base.OnCreate(savedInstanceState);
+        }
+
         public override void OnCreate(Bundle savedInstanceState, PersistableBundle persistentState)
         {
             // check orientation
