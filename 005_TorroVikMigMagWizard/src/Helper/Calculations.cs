@@ -118,7 +118,7 @@ namespace TorroVik.MigMagWizard.Helper
 
         private static double vdMax(double maxStrom, List<float> iParameter, parTable vD)
         {
-            int upperIndex = 0, lowerIndex = 0;
+            int upperIndex = -1, lowerIndex = -1;
             bool kennung = false;
 
             for (int i = 0; i < iParameter.Count; i++)
@@ -138,7 +138,12 @@ namespace TorroVik.MigMagWizard.Helper
                 }
             }
 
-            if (!kennung && upperIndex != 0 && lowerIndex != 0)
+            if (lowerIndex == 0)
+            {
+                return vD.values[0];
+            }
+
+            if (!kennung && upperIndex >= 0 && lowerIndex > 0)
             {
                 double Differenz = iParameter[lowerIndex] - iParameter[upperIndex];
                 double x = (maxStrom - iParameter[upperIndex]) / Differenz;
