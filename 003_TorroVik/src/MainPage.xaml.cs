@@ -3,6 +3,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using TorroVik.Utils.AzureSqData;
+using TorroVik.Utils.CustomViews.Popup;
+using TorroVik.Utils.Resources;
 using TorroVik.CustomPages;
 using TorroVik.MigMagWizard;
 using TorroVik.MigMagWizard.Model;
@@ -65,6 +67,11 @@ namespace TorroVik
             Device.BeginInvokeOnMainThread(async () =>
             {
                 MigMagModel migMagmodel = await  JsonConvert.DeserializeObject<MailModel>(mailData).GetMigMagModelAsync();
+                if (migMagmodel == null)
+                {
+                    await PopupHelper.OpenInfoAlertDialogAsync(AppResources.IdsImportExternalData, AppResources.IdsWrongFormat, AppResources.Ok);
+                    return;
+                }
 
                 migMagmodel.StorageName = "mailImport";
 

@@ -61,6 +61,11 @@ namespace TorroVik.Tests
             string screen = host.Run("tap Accept");
             Assert.Contains("=== WizardPage", screen);
             Assert.Contains("[range SliderVd] 2..8", screen);
+            host.Stop();
+
+            var unknownLine = StartFresh(migMag: MailedSolution.Replace("2007", "9999"));
+            Assert.Contains("IdsWrongFormat", unknownLine.Run("show"));
+            unknownLine.Stop();
         }
     }
 }

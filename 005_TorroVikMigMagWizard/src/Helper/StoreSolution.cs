@@ -24,7 +24,13 @@ namespace TorroVik.MigMagWizard.Helper
                 await PopupHelper.OpenInfoAlertDialogAsync(AppResources.IdsImportExternalData, AppResources.IdsWrongFormat, AppResources.Ok);
                 return;
             }
-            await SaveSolutionAsync(await mailModel.GetMigMagModelAsync());
+            MigMagModel model = await mailModel.GetMigMagModelAsync();
+            if (model == null)
+            {
+                await PopupHelper.OpenInfoAlertDialogAsync(AppResources.IdsImportExternalData, AppResources.IdsWrongFormat, AppResources.Ok);
+                return;
+            }
+            await SaveSolutionAsync(model);
         }
 
         public static async Task SaveSolutionAsync(MigMagModel model, string preInput="")
