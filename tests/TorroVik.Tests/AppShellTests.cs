@@ -63,6 +63,10 @@ namespace TorroVik.Tests
             Assert.Contains("[range SliderVd] 2..8", screen);
             host.Stop();
 
+            var tps270i = StartFresh(migMag: MailedSolution.Replace("{\"id\":\"1\",\"name\":\"TPS 320i\"}", "{\"id\":\"\",\"name\":\"TPS 270i\"}"));
+            Assert.Contains("SubtitelSolution TPS 270i", tps270i.Run("tap Accept"));
+            tps270i.Stop();
+
             var unknownLine = StartFresh(migMag: MailedSolution.Replace("2007", "9999"));
             Assert.Contains("IdsWrongFormat", unknownLine.Run("show"));
             unknownLine.Stop();

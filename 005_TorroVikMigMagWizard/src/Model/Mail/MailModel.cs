@@ -312,6 +312,8 @@ namespace TorroVik.MigMagWizard.Model.Mail
         {
             switch (id)
             {
+                case "":
+                    return "TPS 270i";
                 case "1":
                     return "TPS 320i";
                 case "2":
