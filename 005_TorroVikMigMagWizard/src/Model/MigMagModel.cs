@@ -424,7 +424,7 @@ namespace TorroVik.MigMagWizard.Model
                     this.ThroatThickness = _throatThickness;
                 }
 
-                if(QrMaterial.defaultThickness != 0 && QrMaterial.defaultThickness != _materialThickness)
+                if(QrMaterial != null && QrMaterial.defaultThickness != 0 && QrMaterial.defaultThickness != _materialThickness)
                 {
                     this.isThicknessChangedAfterScan = true;
                 }
@@ -666,8 +666,8 @@ namespace TorroVik.MigMagWizard.Model
                                                            + " " + AppResources.Inch;
                 }
                     else
-                        this.SubTitle.SubTitleFiller = _filler_ProductName + " " + _diameterMetrisch.ToString() +
-                            " " + AppResources.MM;
+                        this.SubTitle.SubTitleFiller = _filler_ProductName + " " + _diameterImperial.ToString("#.000", CultureInfo.InvariantCulture) +
+                            " " + AppResources.Inch;
 
                 OnPropertyChanged("DiameterImperial");
             }
