@@ -137,7 +137,7 @@ namespace TorroVik.MigMagWizard.Steps
 						List<int> list = (from info in actual.ListVd select (int)(Math.Round((info) * 1000))).ToList();
 						int closest = ClosestNumberIndex(list, (int)Math.Round((selectVd) * 1000));
 
-						double erg_t0 = (actual.CalcT0[closest] / 1000);
+						double erg_t0 = (actual.CalcT0[closest] / 1000.0);
 						string result_t0 = erg_t0.ToString("0.000") + " " + AppResources.Unit_MJ_per_m_Text;
 
 						int erg = actual.CalcTBetriebsdauer[closest];
@@ -200,7 +200,7 @@ namespace TorroVik.MigMagWizard.Steps
 							 0,
 							 (actual.CalcTp2[closest]) - ((destinationSliderVd.Value[2]) - destinationSliderVd.Value[1]) /
 								 (max2(_businessObject.CalcTp2) - min2(_businessObject.CalcTp2)) *
-								 (max2(_businessObject.CalcTp2) - closest),
+								 (max2(_businessObject.CalcTp2) - actual.CalcTp2[closest]),
 							 actual.CalcTp2[closest]});
 						}
 						else
@@ -234,7 +234,10 @@ namespace TorroVik.MigMagWizard.Steps
 						actual.BindingContext = default(MigMagModel);
 						actual.BindingContext = actual;
 					}
-					catch { }
+					catch (Exception ex)
+					{
+						System.Diagnostics.Debug.Print("SliderVd ValueChanged Fehler:  " + ex);
+					}
 
 				};
 			}
