@@ -74,6 +74,7 @@ namespace TorroVik.MigMagWizard.Steps {
             }
             catch (Exception) {
                 entry.Text = "";
+                return;
             }
             if (Application.Current.Properties["SettingIsMetric"] as string == "true") {
                 raupen[selectedRaupe].t0 = (int)tp;
@@ -206,7 +207,7 @@ namespace TorroVik.MigMagWizard.Steps {
 
         double calcQ() {
             if (raupen[selectedRaupe].weldingSpeed != 0) {
-                return (0.8 * raupen[selectedRaupe].currentI * raupen[selectedRaupe].currentU / (raupen[selectedRaupe].weldingSpeed * 1000) * 60 / 10);
+                return (wirkungsgrad / 100.0 * raupen[selectedRaupe].currentI * raupen[selectedRaupe].currentU / (raupen[selectedRaupe].weldingSpeed * 1000) * 60 / 10);
             }
             else {
                 return 0;
