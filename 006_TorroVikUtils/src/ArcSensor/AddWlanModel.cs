@@ -48,6 +48,7 @@ namespace TorroVik.Utils.ArcSensor
                 }
                 catch (Exception)
                 {
+                    IsActivityIndicatorActiv = false;
                 }
             }
             else
