@@ -95,7 +95,9 @@ namespace TorroVik.Utils.ArcSensor
             }
             catch (Exception)
             {
+                ConfiguredWlanList.Clear();
                 IsActivityIndicatorActiv = false;
+                IsInfoVisible = true;
             }
         }
 
@@ -150,23 +152,31 @@ namespace TorroVik.Utils.ArcSensor
                         var answer = await PopupHelper.OpenAskYesOrNoAlertDialog(AppResources.Information,
                                 string.Format(AppResources.ArcSenseSetupAskDeleteSSID, wlan.SSID), AppResources.Ok, AppResources.Cancel);
                         IsActivityIndicatorActiv = true;
-                        if (answer)
+                        try
                         {
-                            byte[] s = Encoding.UTF8.GetBytes(wlan.SSID); 
-                            var result = await this.SCU.deleteSSIDAsync(s, CancellationToken.None);
-
-
-                            if (result == 0)
+                            if (answer)
                             {
-                                await PopupHelper.OpenInfoAlertDialogAsync(AppResources.Information, AppResources.ArcSenseSetupCantDeleteSSID, AppResources.Ok);
-                            }
-                            else
-                            {
-                                await Task.Delay(4000);
-                                await Load(CancellationToken.None);
+                                byte[] s = Encoding.UTF8.GetBytes(wlan.SSID); 
+                                var result = await this.SCU.deleteSSIDAsync(s, CancellationToken.None);
 
-                                isSomethinChanged = true;
+
+                                if (result == 0)
+                                {
+                                    await PopupHelper.OpenInfoAlertDialogAsync(AppResources.Information, AppResources.ArcSenseSetupCantDeleteSSID, AppResources.Ok);
+                                }
+                                else
+                                {
+                                    await Task.Delay(4000);
+                                    await Load(CancellationToken.None);
+
+                                    isSomethinChanged = true;
+                                }
                             }
+                        }
+                        catch (Exception)
+                        {
+                            IsActivityIndicatorActiv = false;
+                            await PopupHelper.OpenInfoAlertDialogAsync(AppResources.Information, AppResources.ArcSenseSetupCantDeleteSSID, AppResources.Ok);
                         }
                         IsActivityIndicatorActiv = false;
                     }
