@@ -493,7 +493,9 @@ namespace TorroVik.Utils.ArcSensor
                         await Load(CancellationToken.None);
                     }
                     catch (Exception)
-                    {}
+                    {
+                        IsActivityIndicatorActiv = false;
+                    }
                 }
                 else
                 {
@@ -1228,7 +1230,13 @@ namespace TorroVik.Utils.ArcSensor
                 {
                     IsActivityIndicatorActiv = true;
 
-                    byte[] byteArray = BitConverter.GetBytes(float.Parse(Resistance.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture) / 1000.0f);
+                    if (!float.TryParse((Resistance ?? "").Replace(",", "."), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out float resistanceValue))
+                    {
+                        IsActivityIndicatorActiv = false;
+                        return false;
+                    }
+
+                    byte[] byteArray = BitConverter.GetBytes(resistanceValue / 1000.0f);
                     await parent.SCU.setResistanceAsync(byteArray, 10000, cancellationToken);
                     await Load(cancellationToken);
 
@@ -2037,15 +2045,15 @@ namespace TorroVik.Utils.ArcSensor
                     if (! lastWireInputs.Contains(WireType))
                     {
                         lastWireInputs.Insert(0, WireType);
-                        if (lastWireInputs.Count < maxLastEntrys)
-                            Xamarin.Forms.Application.Current.Properties["ArcSensorLastWireTypes"] = Newtonsoft.Json.JsonConvert.SerializeObject(lastWireInputs);
-                        else
-                            Xamarin.Forms.Application.Current.Properties["ArcSensorLastWireTypes"] = Newtonsoft.Json.JsonConvert.SerializeObject(lastWireInputs.GetRange(0, maxLastEntrys - 1));
+                        if (lastWireInputs.Count > maxLastEntrys)
+                            lastWireInputs.RemoveRange(maxLastEntrys, lastWireInputs.Count - maxLastEntrys);
+                        Xamarin.Forms.Application.Current.Properties["ArcSensorLastWireTypes"] = Newtonsoft.Json.JsonConvert.SerializeObject(lastWireInputs);
 
                         await Xamarin.Forms.Application.Current.SavePropertiesAsync();
                     }
 
-                    await parent.SCU.set_wirediameterAsync(float.Parse(wiresMetrisch[CurrentIndex], System.Globalization.CultureInfo.InvariantCulture), cancellationToken);
+                    if (CurrentIndex >= 0 && CurrentIndex < wiresMetrisch.Count)
+                        await parent.SCU.set_wirediameterAsync(float.Parse(wiresMetrisch[CurrentIndex], System.Globalization.CultureInfo.InvariantCulture), cancellationToken);
                     await parent.SCU.setWiretypeAsync(Encoding.UTF8.GetBytes(WireType), cancellationToken);
 
 
@@ -2428,7 +2436,7 @@ namespace TorroVik.Utils.ArcSensor
                                 CurrentIP = child_Attrib_IpV4[index].Value != null ? child_Attrib_IpV4[index].Value : "";
                                 break;
                             }
-                            else
+                            else if (child_Attrib_IpV4[index] == null || child_Attrib_IpV4[index].Value == null)
                             {
                                 CurrentIP = "";
                             }
