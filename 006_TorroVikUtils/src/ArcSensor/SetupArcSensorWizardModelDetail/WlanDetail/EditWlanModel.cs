@@ -54,8 +54,10 @@ namespace TorroVik.Utils.ArcSensor.SetupArcSensorWizardModelDetail.WlanDetail
                 {
                     await Load(CancellationToken.None);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    IsActivityIndicatorActiv = false;
+                    await PopupHelper.OpenInfoAlertDialogAsync(AppResources.Information, ex.Message, AppResources.Ok);
                 }
             }
             await base.OnConnectionStateChangedAsync();
@@ -153,7 +155,15 @@ namespace TorroVik.Utils.ArcSensor.SetupArcSensorWizardModelDetail.WlanDetail
             string pw = "<password>" + HttpUtility.HtmlEncode(Password) + "</password>";
 
             string fullSoapMessage = "<wifisettings>" + dhcpCommand + ip + maskv4 + gateway + metric + dns1 + dns2 + ssid + pw + "</wifisettings>";
-            uint status = await SCU.setWiFiSettingsAsync(Encoding.UTF8.GetBytes(actualSSID), Encoding.UTF8.GetBytes(fullSoapMessage), 10000, cancellationToken);
+            uint status;
+            try
+            {
+                status = await SCU.setWiFiSettingsAsync(Encoding.UTF8.GetBytes(actualSSID), Encoding.UTF8.GetBytes(fullSoapMessage), 10000, cancellationToken);
+            }
+            finally
+            {
+                IsActivityIndicatorActiv = false;
+            }
 
             if (status == 1024)
             {
