@@ -166,12 +166,13 @@ namespace TorroVik.Utils.AzureSqData
             {
                 using (var timeout = new CancellationTokenSource(10000))
                 {
-                    var client = new HttpClient()
+                    using (var client = new HttpClient()
                     {
                         Timeout = TimeSpan.FromMilliseconds(10000),
                         BaseAddress = new System.Uri(baseUrl)
-                    };
-                    var response = await client.GetAsync(dataUrl + metadataUrl, timeout.Token);
+                    })
+                    using (var response = await client.GetAsync(dataUrl + metadataUrl, timeout.Token))
+                    {
                     if (response.IsSuccessStatusCode)
                     {
                         foreach (var header in response.Headers)
@@ -183,6 +184,7 @@ namespace TorroVik.Utils.AzureSqData
                         }
                     }
                     return "";
+                    }
                 }
             } catch (Exception e)
             {
@@ -202,18 +204,20 @@ namespace TorroVik.Utils.AzureSqData
             {
                 using (var timeout = new CancellationTokenSource(10000))
                 {
-                var client = new HttpClient()
+                using (var client = new HttpClient()
                 {
                     Timeout = TimeSpan.FromMilliseconds(10000),
                     BaseAddress = new System.Uri(baseUrl)
-                };
-                var response = await client.GetAsync(dataUrl, timeout.Token);
+                })
+                using (var response = await client.GetAsync(dataUrl, timeout.Token))
+                {
 
                 if (response.IsSuccessStatusCode)
                 {
                     return await response.Content.ReadAsStringAsync();
                 }
                 return "";
+                }
                 }
             }
             catch (Exception e)
