@@ -28,7 +28,8 @@ namespace TorroVik.Utils.CustomViews.Popup
 
         private void OpenLink(string linkToOpen)
         {
-            Launcher.OpenAsync(new Uri(linkToOpen));
+            if (Uri.TryCreate(linkToOpen, UriKind.Absolute, out Uri uri))
+                Launcher.OpenAsync(uri);
         }
 
         private void SaveButton_Clicked(object sender, EventArgs e)
