@@ -77,7 +77,8 @@ namespace TorroVik.Utils.CustomViews.Popup
             {
                 if (popup.PageClosedTaskCompletionSource.Task.IsCompleted == false) // Make sure the task can only return once
                 {
-                    float parsedInput = float.Parse(((NumericInputCancellablePopup)sender).TextInputResult.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                    float parsedInput;
+                    if (!float.TryParse(((NumericInputCancellablePopup)sender).TextInputResult?.Replace(",", "."), System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out parsedInput)) return;
                     if (parsedInput < minValue) parsedInput = minValue; else if (parsedInput > maxValue) parsedInput = maxValue;               
                     popup.PageClosedTaskCompletionSource.SetResult(parsedInput.ToString());
                 }
