@@ -66,6 +66,8 @@ namespace TorroVik.Utils.CustomViews
         
         private string statusText = "";
 
+        private bool clockAnimating;
+
         public StatusBar()
         {
             InitializeComponent();
@@ -120,10 +122,13 @@ namespace TorroVik.Utils.CustomViews
         private void AnimateClock() {
             MainThread.BeginInvokeOnMainThread(async () =>
             {
+                if (clockAnimating) return;
+                clockAnimating = true;
                 while(ConnectingImageHour.IsVisible) {
                     await Task.WhenAll(ConnectingImageHour.RelRotateTo(3, 100), ConnectingImageMinute.RelRotateTo(36, 100));
                     await Task.Delay(100);
                 }
+                clockAnimating = false;
             });
         }
     }
