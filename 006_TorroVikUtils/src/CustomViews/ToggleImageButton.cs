@@ -24,7 +24,7 @@ namespace TorroVik.Utils.CustomViews
         protected override void OnParentSet()
         {
             base.OnParentSet();
-            VisualStateManager.GoToState(this, "ToggledOff");
+            VisualStateManager.GoToState(this, IsToggled ? "ToggledOn" : "ToggledOff");
         }
 
         private static void OnIsToggledChanged(BindableObject bindable, object oldValue, object newValue)
