@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Xml;
+using System.Net.Http;
 using TorroVik.Host;
 using TorroVik.Machine;
 using TorroVik.Utils.JobUpload;
@@ -103,7 +103,7 @@ namespace TorroVik.Tests
         {
             var connection = StoredConnection(Machine.Id);
 
-            await Assert.ThrowsAsync<XmlException>(() => JobStorageModel.GetJobListAsync(connection, new JobStorageModel.ConnectionPar(Machine.Username, "wrong"), CancellationToken.None));
+            await Assert.ThrowsAsync<HttpRequestException>(() => JobStorageModel.GetJobListAsync(connection, new JobStorageModel.ConnectionPar(Machine.Username, "wrong"), CancellationToken.None));
 
             var login = new JobStorageModel.ConnectionPar(Machine.Username, Machine.Password);
             await JobStorageModel.StoreJobsAsync(connection, login, "<userjobs><job uid=\"3\"><name>fillet</name></job></userjobs>", CancellationToken.None);

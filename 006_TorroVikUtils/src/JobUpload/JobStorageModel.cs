@@ -51,28 +51,37 @@ namespace TorroVik.Utils.JobUpload
 
 			using (var client = MCUHttpClient.NewHttpClient())
 			{
+				client.Timeout = TimeSpan.FromSeconds(30);
+				Exception lastError = null;
 				foreach (var service in machineConnection.ServicesBySpeed)
 				{
 					using (machineConnection.GetTCPEndPoint(MachineConnection.DefaultHTTPSPort, out IPEndPoint hostIPPrt, service, cancellationToken))
 					{
-						string url = $"https://{hostIPPrt.Address}:{hostIPPrt.Port}/cgi-bin/getJoblist.cgi";
-						var byteArray = Convert.ToBase64String
-							(Encoding.Default.GetBytes(connectionPar.Username + ":" + connectionPar.Password));
-						client.DefaultRequestHeaders.Authorization =
-							new AuthenticationHeaderValue("Basic", byteArray);
-						client.Timeout = TimeSpan.FromSeconds(30);
-						var setHostIDResponse = await client.GetAsync(url, cancellationToken);
-						using (var stream = await setHostIDResponse.Content.ReadAsStreamAsync())
-						using (var reader = new StreamReader(stream, Encoding.UTF8))
+						try
 						{
-							XmlDocument jobList = new XmlDocument();
-							jobList.Load(reader);
-							return jobList;
+							string url = $"https://{hostIPPrt.Address}:{hostIPPrt.Port}/cgi-bin/getJoblist.cgi";
+							var byteArray = Convert.ToBase64String
+								(Encoding.Default.GetBytes(connectionPar.Username + ":" + connectionPar.Password));
+							client.DefaultRequestHeaders.Authorization =
+								new AuthenticationHeaderValue("Basic", byteArray);
+							var setHostIDResponse = await client.GetAsync(url, cancellationToken);
+							setHostIDResponse.EnsureSuccessStatusCode();
+							using (var stream = await setHostIDResponse.Content.ReadAsStreamAsync())
+							using (var reader = new StreamReader(stream, Encoding.UTF8))
+							{
+								XmlDocument jobList = new XmlDocument();
+								jobList.Load(reader);
+								return jobList;
+							}
+						}
+						catch (Exception ex)
+						{
+							lastError = ex;
 						}
 					}
 				}
 
-				throw new NullReferenceException();
+				throw lastError ?? new NullReferenceException();
 			}
 		}
 
@@ -112,6 +121,8 @@ namespace TorroVik.Utils.JobUpload
 
 			using (var client = MCUHttpClient.NewHttpClient())
 			{
+				client.Timeout = TimeSpan.FromSeconds(30);
+				Exception lastError = null;
 				foreach (var service in machineConnection.ServicesBySpeed)
 				{
 					using (machineConnection.GetTCPEndPoint(MachineConnection.DefaultHTTPSPort, out IPEndPoint hostIPPrt, service, cancellationToken))
@@ -125,11 +136,11 @@ namespace TorroVik.Utils.JobUpload
 
 							client.DefaultRequestHeaders.Authorization =
 								new AuthenticationHeaderValue("Basic", byteArray);
-							client.Timeout = TimeSpan.FromSeconds(30);
 							var setJobsResponse = await client.PostAsync(url, new ByteArrayContent(httpContent)
 							{
 								Headers = { { "Content-Type", "application/x-www-form-urlencoded" } }
 							}, cancellationToken);
+							setJobsResponse.EnsureSuccessStatusCode();
 
 							using (var stream = await setJobsResponse.Content.ReadAsStreamAsync())
 							using (var reader = new StreamReader(stream, Encoding.UTF8))
@@ -137,14 +148,17 @@ namespace TorroVik.Utils.JobUpload
 								await reader.ReadToEndAsync();
 							}
 
-							break;
+							return;
 						}
-						catch (Exception)
+						catch (Exception ex)
 						{
+							lastError = ex;
 							continue;
 						}
 					}
 				}
+
+				throw lastError ?? new NullReferenceException();
 			}
 		}
 
