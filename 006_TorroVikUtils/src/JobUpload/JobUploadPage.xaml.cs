@@ -483,6 +483,7 @@ namespace TorroVik.Utils.JobUpload
             }
 
             SetMaxJobPrefixLength();
+            SetMaxJobNameLength();
             UpdateView();
         }
 
