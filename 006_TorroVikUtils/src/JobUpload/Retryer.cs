@@ -21,7 +21,7 @@ namespace TorroVik.Utils.JobUpload
                 }
                 catch (Exception e)
                 {
-                    if (retry++ > maxRetrys)
+                    if (retry++ > maxRetrys || cancellationToken.IsCancellationRequested)
                     {
                         throw e;
                     }
@@ -44,7 +44,7 @@ namespace TorroVik.Utils.JobUpload
                 }
                 catch (Exception e)
                 {
-                    if (retry++ > maxRetrys)
+                    if (retry++ > maxRetrys || cancellationToken.IsCancellationRequested)
                     {
                         throw e;
                     }
