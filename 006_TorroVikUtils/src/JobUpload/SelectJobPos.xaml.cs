@@ -82,8 +82,8 @@ namespace TorroVik.Utils.JobUpload
                 var space = e.Item as JobStorageModel.EmptySpace;
                 if (space.Length == 1)
                 {
-                    Completition.SetResult(space.UID);
-                    await Navigation.PopAsync();
+                    if (Completition.TrySetResult(space.UID))
+                        await Navigation.PopAsync();
                 }
                 else
                 {
