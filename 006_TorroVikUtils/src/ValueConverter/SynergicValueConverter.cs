@@ -95,7 +95,7 @@ namespace TorroVik.Utils.ValueConverter
                 }
                 catch (Exception)
                 {
-                    return 0.0 as double?;
+                    return Binding.DoNothing;
                 }
             }
             else
