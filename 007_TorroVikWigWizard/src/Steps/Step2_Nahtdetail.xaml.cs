@@ -189,7 +189,7 @@ namespace TorroVik.WigWizard.Steps
 					}
 				}
 			}
-			items.Sort();
+			items.Sort((a, b) => double.Parse(a, System.Globalization.CultureInfo.InvariantCulture).CompareTo(double.Parse(b, System.Globalization.CultureInfo.InvariantCulture)));
 			DickePicker.ItemsSource = items;
 		}
 	}
