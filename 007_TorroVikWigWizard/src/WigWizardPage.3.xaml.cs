@@ -23,6 +23,9 @@ namespace TorroVik.WigWizard
     public partial class WigWizardPage : ContentPage
     {
         WigModel wigModel;
+        bool scrollTap1Added;
+        bool scrollTap4Added;
+        bool scrollTap2Added, scrollTap3Added, scrollTap5Added, scrollTap6Added;
         public WigWizardPage()
         {
             InitializeComponent();
@@ -48,7 +51,11 @@ namespace TorroVik.WigWizard
                     StackStep1.IsVisible = true;
                     AllTitle1.Command = new Command(arg => ShowContent((int)arg));
                     AllTitle1.CommandParameter = 1;
-                    AllTitle1.Tapped += async (s, e) => await SV.ScrollToAsync(0, 0, true);
+                    if (!scrollTap1Added)
+                    {
+                        AllTitle1.Tapped += async (s, e) => await SV.ScrollToAsync(0, 0, true);
+                        scrollTap1Added = true;
+                    }
 
                     break;
                 case 2:
@@ -82,7 +89,11 @@ namespace TorroVik.WigWizard
                     }
                     else if (((WigModel)BindingContext).SeamtypeImageLink != null) ImageStack2.Source = ImageSource.FromFile(((WigModel)BindingContext).SeamtypeImageLink);
 
-                    AllTitle2.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack2.ScrollViewPosition(SV, MainGrid), true);
+                    if (!scrollTap2Added)
+                    {
+                        AllTitle2.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack2.ScrollViewPosition(SV, MainGrid), true);
+                        scrollTap2Added = true;
+                    }
 
                     StackStep22.HeightRequest = 70;
                     break;
@@ -117,7 +128,11 @@ namespace TorroVik.WigWizard
                     else if (((WigModel)BindingContext).SeamtypeImageLink != null) ImageStack3.Source = ImageSource.FromFile(((WigModel)BindingContext).SeamtypeImageLink);
 
 
-                    AllTitle3.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack3.ScrollViewPosition(SV, MainGrid), true);
+                    if (!scrollTap3Added)
+                    {
+                        AllTitle3.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack3.ScrollViewPosition(SV, MainGrid), true);
+                        scrollTap3Added = true;
+                    }
                     break;
                 case 4:
                     SubTitel3.Text = ((WigModel)BindingContext).SubTitle.SubTitleFiller;
@@ -167,7 +182,11 @@ namespace TorroVik.WigWizard
 
                     AllTitle4.Command = new Command(arg => ShowContent((int)arg));
                     AllTitle4.CommandParameter = 4;
-                    AllTitle4.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack4.ScrollViewPosition(SV, MainGrid), true);
+                    if (!scrollTap4Added)
+                    {
+                        AllTitle4.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack4.ScrollViewPosition(SV, MainGrid), true);
+                        scrollTap4Added = true;
+                    }
 
                     ImageStack4.WidthRequest = 179;
                     ImageStack4.HeightRequest = 169;
@@ -218,7 +237,11 @@ namespace TorroVik.WigWizard
                     else if (((WigModel)BindingContext).SeamtypeImageLink != null) ImageStack5.Source = ImageSource.FromFile(((WigModel)BindingContext).SeamtypeImageLink);
                     
                     
-                    AllTitle5.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack5.ScrollViewPosition(SV, MainGrid), true);
+                    if (!scrollTap5Added)
+                    {
+                        AllTitle5.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack5.ScrollViewPosition(SV, MainGrid), true);
+                        scrollTap5Added = true;
+                    }
                     break;
                 case 6:
                     SubTitel5.Text = (BindingContext as WigModel).SubTitle.SubTitleElectrodeDiameter;
@@ -237,7 +260,11 @@ namespace TorroVik.WigWizard
 
                     AllTitle6.Command = new Command(arg => ShowContent((int)arg));
                     AllTitle6.CommandParameter = 6;
-                    AllTitle6.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack6.ScrollViewPosition(SV, MainGrid), true);
+                    if (!scrollTap6Added)
+                    {
+                        AllTitle6.Tapped += async (s, e) => await SV.ScrollToAsync(0, ImageStack6.ScrollViewPosition(SV, MainGrid), true);
+                        scrollTap6Added = true;
+                    }
 
                     ImageStack6.WidthRequest = 179;
                     ImageStack6.HeightRequest = 169;
