@@ -468,7 +468,7 @@ namespace TorroVik.WigWizard
                     BottomTaskbar.IsVisible = true;
                     //Scroll to overviewstack
                     await Task.Delay(1);
-                    await SV.ScrollToAsync(ImageStack5, ScrollToPosition.Start, false);
+                    await SV.ScrollToAsync(ImageStack6, ScrollToPosition.Start, false);
                     break;
             }
             currentStep = i;
