@@ -1,4 +1,4 @@
-// Host stand-in: starts the app as 004's SplashActivity and MainActivity do on Android, minus Android's own part.
+// Host stand-in: starts the app as TorroVik.Droid's SplashActivity and MainActivity do on Android, minus Android's own part.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Host stand-in: desktop counterparts of the DependencyService implementations that 004 gives on
+// Host stand-in: desktop counterparts of the DependencyService implementations that TorroVik.Droid gives on
 // Android, and of the device-specific MCUConnect library (Bluetooth: none; QR codes: typed in).
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@
 // tags.xml from. Listens on 127.0.0.1 only; "<file>?comp=metadata" answers the file's ETag
 // (a hash of its content), "<file>" its content.
 // Usage: dotnet run --project stubs/StorageServer -- [port] [folder]
-// Without a folder it serves the backups that ship with 006 under the server's file names.
+// Without a folder it serves the backups that ship with TorroVik.Utils under the server's file names.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,7 +13,7 @@ class Program
 {
     static string BackupOf(string name)
     {
-        string utils = Path.Combine("006_TorroVikUtils", "src");
+        string utils = Path.Combine("TorroVik.Utils", "src");
         return name switch
         {
             "synergiclines.json" => Path.Combine(utils, "SynergicLines", "MigMag", "synergiclines_full.json"),
@@ -29,7 +29,7 @@ class Program
         var listener = new HttpListener();
         listener.Prefixes.Add($"http://127.0.0.1:{port}/public/");
         listener.Start();
-        Console.WriteLine($"storage stand-in on http://127.0.0.1:{port}/public/ serving {(folder == null ? "006's backups" : Path.GetFullPath(folder))}");
+        Console.WriteLine($"storage stand-in on http://127.0.0.1:{port}/public/ serving {(folder == null ? "TorroVik.Utils's backups" : Path.GetFullPath(folder))}");
         while (true)
         {
             var context = listener.GetContext();
