@@ -206,7 +206,7 @@ namespace Torvavel.Tpsi.Jobs
             /// <summary>Tag ID's of values to be predicted by the tpsi controller when switching control mode</summary>
             public static FSharpSet<int> compuatedTags
             {
-                get { return b.h.Functions.ControlCodes; }
+                get { return global::Comparers.JobTagFunctions.Functions.ControlCodes; }
             }
 
             public static FSharpMap<string, T> createEnumValuesMap<T>(XmlElement[] ranges, FSharpMap<float, T> constantsMap)

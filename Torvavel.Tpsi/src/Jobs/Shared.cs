@@ -67,7 +67,7 @@ namespace Torvavel.Tpsi.Jobs {
             return MapModule.OfSeq(from entry in parsedDefault group entry by entry.Item1 into g select Tuple.Create(g.Key, MapModule.OfSeq(from tag in g select Tuple.Create(tag.Item2, tag.Item3))));
         }
 
-        public static FSharpFunc<string, FSharpMap<int, FSharpMap<int, float>>> buildDefaultValueMapsFromXml => global::Comparers.JobTagFunctions.Functions.TagGroupsByName;
+        public static FSharpFunc<string, FSharpMap<int, FSharpMap<int, float>>> buildDefaultValueMapsFromXml => global::Comparers.JobTagFunctions.Functions.BuildDefaultValueMapsFromXml;
 
         public static FSharpList<FSharpSet<int>> tagGroups => global::Comparers.JobTagFunctions.Functions.TagGroupList;
 
