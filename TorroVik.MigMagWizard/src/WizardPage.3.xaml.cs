@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace TorroVik.MigMagWizard
-{
-    public partial class WizardPage : ContentPage
-    {
-    }
-}
