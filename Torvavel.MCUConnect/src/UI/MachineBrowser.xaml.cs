@@ -85,7 +85,7 @@ namespace Torvavel.MCUConnect.UI
 			}
 
 			IPEndPoint e;
-			connectionHolder = machineConnection.GetTCPEndPoint(443, out e);
+			connectionHolder = machineConnection.GetTCPEndPoint(MachineConnection.DefaultHTTPSPort, out e);
 			var addrString = string.Format("https://{0}:{1}", e.Address, e.Port);
 			Title = machineConnection.Name;
 
