@@ -97,8 +97,7 @@ namespace TorroVik
             X509Chain chain,
             SslPolicyErrors sslPolicyErrors)
         {
-            bool isOk = sslPolicyErrors == SslPolicyErrors.None;
-            return isOk;
+            return sslPolicyErrors == SslPolicyErrors.None;
         }
     }
 }

@@ -251,13 +251,11 @@ namespace TorroVik.MigMagWizard.Steps
 
 		public int min2(List<double> zahlen)
 		{
-			int wert = Convert.ToInt32(zahlen.Min());
-			return wert;
+			return Convert.ToInt32(zahlen.Min());
 		}
 		public int max2(List<double> zahlen)
 		{
-			int wert = Convert.ToInt32(zahlen.Max());
-			return wert;
+			return Convert.ToInt32(zahlen.Max());
 		}
 
 		public int ClosestNumberIndex(List<int> list, int target)

@@ -1190,7 +1190,7 @@ namespace TorroVik.Utils.ArcSensor
                 if (responseParts.Length >= 2 && responseParts[0] == "Success")
                 {
                     var rStr = responseParts[1].Replace("f", "");
-                    var rValue = Math.Round((double)float.Parse(rStr, System.Globalization.CultureInfo.InvariantCulture), 5);
+                    var rValue = Math.Round(float.Parse(rStr, System.Globalization.CultureInfo.InvariantCulture), 5);
 
                     resistance = (rValue * 1000).ToString();
                 }

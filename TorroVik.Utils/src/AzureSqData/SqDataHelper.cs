@@ -20,8 +20,7 @@ namespace TorroVik.Utils.AzureSqData
                 if (checkFileExists == ExistenceCheckResult.FileExists)
                 {
                     var file = await folderSqData.GetFileAsync("tagsFile");
-                    var content = await file.ReadAllTextAsync();
-                    return content;
+                    return await file.ReadAllTextAsync();
                 }
                 else
                 {
@@ -45,8 +44,7 @@ namespace TorroVik.Utils.AzureSqData
                 if (checkFileExists == ExistenceCheckResult.FileExists)
                 {
                     var file = await folderSqData.GetFileAsync("constantFile");
-                    var content = await file.ReadAllTextAsync();
-                    return content;
+                    return await file.ReadAllTextAsync();
                 }
                 else
                 {

@@ -7,8 +7,7 @@ namespace TorroVik.WigWizard.Helper
         public static double calcStreckenenergie(double i, double u, double schweißgeschw, 
                                                  double wirkungsgrad)
         {
-            double result = u * i / schweißgeschw * 60 / 1000.0 * (wirkungsgrad / 100.0);
-            return result;
+            return u * i / schweißgeschw * 60 / 1000.0 * (wirkungsgrad / 100.0);
         }
 
         public static string eletrode2inch(double mm)

@@ -367,8 +367,7 @@ namespace TorroVik.WigWizard.Steps {
             }
             var power_gap = currentLine.parameter[higher_index].power - currentLine.parameter[lower_index].power;
             double x = (value - currentLine.parameter[lower_index].power) / power_gap;
-            double speed = getInterpolatedValueSpeed(currentLine.parameter, lower_index, higher_index, x);
-            return speed;
+            return getInterpolatedValueSpeed(currentLine.parameter, lower_index, higher_index, x);
         }
 
     }

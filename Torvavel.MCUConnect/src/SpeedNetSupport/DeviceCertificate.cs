@@ -193,8 +193,7 @@ namespace Torvavel.MCUConnect.SpeedNetSupport {
 			BigInteger[] bigInt_ca = BouncyCastleUtils.Make2BigIntsWithLeadingZero(ca_publicData, 32);
 			// The point is built from the two 32-byte halves as X and Y.
 			ECPoint Q = namedCPara.Curve.CreatePoint(bigInt_ca[0], bigInt_ca[1], true);
-			var retVal = new ECPublicKeyParameters("ECDSA", Q, ecDomain_ca);
-			return retVal;
+			return new ECPublicKeyParameters("ECDSA", Q, ecDomain_ca);
 		}
 
 		/// <summary>

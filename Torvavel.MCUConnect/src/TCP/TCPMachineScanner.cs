@@ -230,8 +230,7 @@ namespace Torvavel.MCUConnect.TCP
 									// The machine address is the reply's sender, not the scanned
 									// address. The scanned address is kept as SearchMask for
 									// IsCorrectConnectionParametersetType.
-									TCPMachineConnectionParameterset foundParameterSet = new TCPMachineConnectionParameterset(result.RemoteEndPoint.Address, foundName, foundId, searchMask);
-									return foundParameterSet;
+									return new TCPMachineConnectionParameterset(result.RemoteEndPoint.Address, foundName, foundId, searchMask);
 								}
 							}
 							catch (Exception)
