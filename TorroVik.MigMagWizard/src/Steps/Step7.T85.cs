@@ -207,7 +207,7 @@ namespace TorroVik.MigMagWizard.Steps {
 
         double calcQ() {
             if (raupen[selectedRaupe].weldingSpeed != 0) {
-                return (wirkungsgrad / 100.0 * raupen[selectedRaupe].currentI * raupen[selectedRaupe].currentU / (raupen[selectedRaupe].weldingSpeed * 1000) * 60 / 10);
+                return Calculations.calcStreckenenergie(raupen[selectedRaupe].currentI, raupen[selectedRaupe].currentU, raupen[selectedRaupe].weldingSpeed, wirkungsgrad) / 10;
             }
             else {
                 return 0;
