@@ -168,7 +168,6 @@ namespace TorroVik.Utils.ArcSensor.SetupArcSensorWizardModelDetail.WlanDetail
             if (status == 1024)
             {
                 await PopupHelper.OpenInfoAlertDialogAsync(AppResources.Information, AppResources.ArcSenseSetupWrongPW, AppResources.Ok);
-                IsActivityIndicatorActiv = false;
                 return false;
             }
             return true;
