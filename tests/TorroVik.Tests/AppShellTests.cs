@@ -70,6 +70,10 @@ namespace TorroVik.Tests
             var unknownLine = StartFresh(migMag: MailedSolution.Replace("2007", "9999"));
             Assert.Contains("IdsWrongFormat", unknownLine.Run("show"));
             unknownLine.Stop();
+
+            var unknownSeam = StartFresh(migMag: MailedSolution.Replace("\"seamtype\":\"k\"", "\"seamtype\":\"zz\""));
+            Assert.Contains("IdsWrongFormat", unknownSeam.Run("show"));
+            unknownSeam.Stop();
         }
     }
 }

@@ -74,8 +74,15 @@ namespace TorroVik.MigMagWizard.Model.Mail
                 model.SqName = powersource.GetNameByID();
 
 
-                model = convertMetal(model);
-                model = convertSeam(model);
+                try
+                {
+                    model = convertMetal(model);
+                    model = convertSeam(model);
+                }
+                catch (ArgumentException)
+                {
+                    return null;
+                }
                 model = convertWire(model, line);
                 model = convertGas(model, line);
                 model.Beads = convertWeldingParameter(model);
